@@ -374,7 +374,7 @@ public static class Scenes
     }
 
     // The parts every level has: camera, HUD and menus, the player, ground and the two loaders.
-    static (Transform objects, Transform environment) Level(float length)
+    static (Transform objects, Transform environment) Level(float length, float metal = 0)
     {
         MainCamera();
         GameObject guiRoot = Make("GUI");
@@ -453,8 +453,13 @@ public static class Scenes
         GameObject wall = Make("Wall", null, -20, 0, GroundLayer, "Ground");
         Box(wall, 1, 20, 10);
         Box(Make("Wall", null, length, 0, GroundLayer, "Ground"), 1, 20, 10);
-        GameObject ground = Make("Ground", null, length / 2 - 20, -0.5f, GroundLayer, "Ground");
-        Box(ground, length + 40, 1);
+        float[] edges = metal > 0 ? new[] { -20, metal, metal + 10, length } : new[] { -20, length };
+        for (int i = 0; i < edges.Length - 1; i++)
+        {
+            GameObject ground = Make(i % 2 == 0 ? "Ground" : "Metal Floor", null, (edges[i] + edges[i + 1]) / 2, -0.5f, GroundLayer, "Ground");
+            Box(ground, edges[i + 1] - edges[i], 1);
+            if (i % 2 == 1) ground.AddComponent<FootstepSoundOverride>().id = 2;
+        }
         GameObject environment = Make("Environment");
         environment.AddComponent<EnvironmentLoader>();
         return (Make("Objects").transform, environment.transform);
@@ -462,7 +467,7 @@ public static class Scenes
 
     static void Tutorial()
     {
-        var (objects, environment) = Level(200);
+        var (objects, environment) = Level(200, 46);
         Transform prefabs = GameManager.control.transform.Find("Prefabs");
         GameObject Place(GameObject prefab, float x)
         {
@@ -499,9 +504,6 @@ public static class Scenes
         Place(GameManager.control.destroyablePrefabs[1], 34);
         Place(GameManager.control.enemyPrefabs[0], 40);
         Box(Make("Ladder", null, 44, 0, IgnoreRaycast, "Climbable"), 1, 5, 2.5f, true);
-        GameObject metal = Make("Metal Floor", null, 51, -0.5f, GroundLayer, "Ground");
-        Box(metal, 10, 1.02f);
-        metal.AddComponent<FootstepSoundOverride>().id = 2;
         var area = Trigger<SoundArea>("Cave", 48, 2, 4);
         area.clipIndex = 1;
         area.snapshot = new AudioMixerSnapshot { name = "Cave", audioMixer = SoundManager.sound.mixer };
@@ -525,7 +527,7 @@ public static class Scenes
 
         GameObject blast = Make("Blast Door", objects, 107, 6, GroundLayer);
         blast.AddComponent<SpriteRenderer>().size = new Vector2(1, 6);
-        blast.AddComponent<AudioSource>();
+        blast.AddComponent<AudioSource>().clip = Clip(2);
         var blastDoor = blast.AddComponent<BlastDoor>();
         blastDoor.retractedLength = 0.5f;
         blastDoor.extendedLength = 6;

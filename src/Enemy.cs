@@ -331,7 +331,7 @@ public class Enemy : MonoBehaviour
             col.enabled = false;
         }
         // If endless mode, instantiate item
-        if (GameManager.control.endlessMode && GameManager.Chance(id / GameManager.control.enemyPrefabs.Length))
+        if (GameManager.control.endlessMode && GameManager.Chance(1f*id / GameManager.control.enemyPrefabs.Length))
             Instantiate(GameManager.control.itemPrefabs[Random.Range(0, GameManager.control.itemPrefabs.Length - 1)], transform.position, Quaternion.identity);
         GameManager.control.enemies.Remove(this);
         Destroy(this);

@@ -279,10 +279,10 @@ namespace UnityEngine
                     bool trigger = a.c.isTrigger || b.c.isTrigger;
                     if (Overlap(a.cc, a.h, a.r, b.cc, b.h, b.r, trigger ? 0 : 0.02f)) now[(a.c, b.c)] = trigger;
                 }
-            foreach (var pair in now)
-                Send(pair.Key.Item1, pair.Key.Item2, pair.Value, contacts.ContainsKey(pair.Key) ? "Stay2D" : "Enter2D");
             foreach (var pair in contacts)
                 if (!now.ContainsKey(pair.Key)) Send(pair.Key.Item1, pair.Key.Item2, pair.Value, "Exit2D");
+            foreach (var pair in now)
+                Send(pair.Key.Item1, pair.Key.Item2, pair.Value, contacts.ContainsKey(pair.Key) ? "Stay2D" : "Enter2D");
             contacts = now;
         }
 

@@ -26,12 +26,19 @@ public class Game : IDisposable
     public static GameManager Manager => GameManager.control;
     public static PlayerData Data => GameManager.control.playerData;
     public static Player2D Player => Object.FindObjectOfType<Player2D>();
+    public static GameGuiManager Gui => GameManager.gui;
     public static T Find<T>(string name = null) where T : Component =>
         Object.FindObjectsOfType<T>().FirstOrDefault(c => name == null || c.name == name);
 
     public void Run(params string[] lines)
     {
         foreach (string line in lines) Host.Run(line);
+    }
+
+    public static void Teleport(float x, float y = 0)
+    {
+        Player.transform.position = new Vector3(x, y, 0);
+        Host.Frames(3);
     }
 
     // Walks the player right (or left) until it stands at x.
