@@ -32,6 +32,7 @@ public static class Host
         Application.persistentDataPath = dataFolder;
         Scenes.Register();
         SceneManager.LoadScene("MainMenu");
+        Frame();
     }
 
     // One frame, with what the engine's animation events and particles would add to it.

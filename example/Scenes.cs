@@ -151,7 +151,9 @@ public static class Scenes
         bullet.AddComponent<Bullet>();
         GameObject enemyBullet = Prefab("Enemy Bullet", Props, "EnemyBullet");
         enemyBullet.AddComponent<SpriteRenderer>();
-        enemyBullet.AddComponent<Rigidbody2D>().gravityScale = 0;
+        var bulletBody = enemyBullet.AddComponent<Rigidbody2D>();
+        bulletBody.gravityScale = 0;
+        bulletBody.mass = 0.1f;
         enemyBullet.AddComponent<CircleCollider2D>().isTrigger = true;
         enemyBullet.AddComponent<Animator>();
         var eb = enemyBullet.AddComponent<EnemyBullet>();
@@ -243,7 +245,8 @@ public static class Scenes
         enemy.attacks = new[]
         {
             new EnemyAttack { name = "Claw", type = global::Enemy.AttackType.Melee, delayAmount = 1, damage = 10, speed = 0.3f },
-            new EnemyAttack { name = "Spit", type = global::Enemy.AttackType.Projectile, delayAmount = 2, damage = 5, speed = 3, prefab = P2(prefabs, "Enemy Bullet") },
+            new EnemyAttack { name = "Spit", type = global::Enemy.AttackType.Projectile, delayAmount = 2, damage = 5, speed = 1, prefab = P2(prefabs, "Enemy Bullet") },
+            new EnemyAttack { name = "Slam", type = id == 2 ? global::Enemy.AttackType.Slam : global::Enemy.AttackType.Melee, delayAmount = 2, damage = 15, speed = 0.5f, prefab = P2(prefabs, "Debris") },
         };
         g.transform.localScale = new Vector3(-1, 1, 1);
         return g;
@@ -301,6 +304,7 @@ public static class Scenes
         GameObject g = Make(name, parent, x, 0, Props, "Destroyable");
         Box(g, 1, 1, 0.5f);
         g.AddComponent<SpriteRenderer>();
+        g.AddComponent<Rigidbody2D>().mass = 2;
         var crate = g.AddComponent<Destroyable>();
         g.GetComponent<HealthBar>().healthPrefab = P2(prefabs, "Health Bar");
         crate.id = id;
@@ -551,12 +555,14 @@ public static class Scenes
 
         Place(GameManager.control.bossPrefabs[0], 135);
         GameObject healer = Make("Healer", null, 136.5f, 1, Props, "BossHealer");
-        healer.AddComponent<CircleCollider2D>().isTrigger = true;
+        var reach = healer.AddComponent<CircleCollider2D>();
+        reach.isTrigger = true;
+        reach.radius = 1.5f;
         healer.AddComponent<BossHealer>().laser = healer.AddComponent<LineRenderer>();
         healer.AddComponent<Destroyable>().health = 20;
         healer.GetComponent<HealthBar>().healthPrefab = prefabs.Find("Health Bar").gameObject;
 
-        GameObject old = Make("Old Boss", null, 160, 3, EnemyLayer);
+        GameObject old = Make("Old Boss", null, 160, 2, EnemyLayer);
         old.AddComponent<SpriteRenderer>();
         old.AddComponent<Animator>();
         old.AddComponent<Rigidbody2D>().gravityScale = 0;
