@@ -521,7 +521,7 @@ public static class Scenes
         spawner.healthMultiplier = 2;
         spawner.spawnPrefab = prefabs.Find("Summon").gameObject;
         var trigger = Make("Spawn Trigger", null, 54, 1, IgnoreRaycast).AddComponent<TriggerEvent>();
-        trigger.gameObject.AddComponent<AudioSource>();
+        trigger.gameObject.AddComponent<AudioSource>().clip = Clip();
         trigger.GetComponent<CircleCollider2D>().isTrigger = true;
         trigger.delay = 0.5f;
         trigger.playSoundOnTrigger = true;

@@ -8,6 +8,10 @@ public class WorldTests
 {
     static int Count<T>() where T : Component => Object.FindObjectsOfType<T>().Length;
 
+    // The signed area of the triangles an index list makes: negative when they wind clockwise.
+    public static float Area(Vector2[] p, int[] t) => Enumerable.Range(0, t.Length / 3).Sum(i =>
+        ((p[t[3 * i + 1]].x - p[t[3 * i]].x) * (p[t[3 * i + 2]].y - p[t[3 * i]].y) - (p[t[3 * i + 1]].y - p[t[3 * i]].y) * (p[t[3 * i + 2]].x - p[t[3 * i]].x)) / 2);
+
     [Fact]
     public void Job25_EnemySeesChasesAttacksAndDies()
     {
@@ -150,5 +154,149 @@ public class WorldTests
         Assert.Equal(new[] { 49, 80 }, crates.Select(c => c.health));
         Assert.True(Game.Find<Throwable>().GetComponent<Rigidbody2D>().velocity.x > 0.5f);
         Assert.Equal(100, Game.Data.health);
+    }
+
+    [Fact]
+    public void Job33_DestroyableBreaksSpawnsAndExplodes()
+    {
+        using var game = new Game("click New", "wait 5");
+        Destroyable crate = Game.Find<Destroyable>("Crate"), barrel = Game.Find<Destroyable>("Barrel");
+        crate.Damage(10);
+        game.Run("wait 1");
+        Assert.Equal(0.2f, crate.GetComponent<HealthBar>().healthDisplay, 3);
+        Assert.Equal(0.2f, crate.GetComponentsInChildren<SpriteRenderer>().Last().size.x, 3);
+        crate.Damage(20);
+        game.Run("wait 1");
+        Assert.True(crate == null);
+        Assert.NotNull(Game.Find<SpriteRenderer>("Debris(Clone)"));
+        Rigidbody2D vase = Game.Find<Throwable>().GetComponent<Rigidbody2D>();
+        barrel.Damage(50);
+        game.Run("wait 2");
+        Assert.True(barrel == null);
+        Assert.True(vase.velocity.x < -1);
+        Assert.Contains("Added explosion force to Vase", game.Output);
+        Assert.NotNull(Game.Find<Explosion>("Explosion(Clone)"));
+    }
+
+    [Fact]
+    public void Job34_ThrownVaseSoundsAndBreaks()
+    {
+        using var game = new Game("click New", "wait 5");
+        Game.Teleport(28);
+        Throwable vase = Game.Find<Throwable>();
+        game.Run("press Use", "wait 5", "mouse 1920 900", "wait 20", "press Fire1", "wait 120");
+        Assert.True(vase == null);
+        Assert.True(Object.FindObjectsOfType<SpriteRenderer>().Count(r => r.name == "Debris(Clone)") >= 2);
+    }
+
+    [Fact]
+    public void Job35_NextLevelFadesIntoTheNextScene()
+    {
+        using var game = new Game("click New", "wait 5");
+        Game.Teleport(185);
+        game.Run("wait 2");
+        Assert.True(Game.Gui.dark.gameObject.activeSelf);
+        Assert.Equal("LEVEL TUTORIAL", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        game.Run("wait 150");
+        Assert.Equal("LEVEL ENDLESS", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void Job36_TriggerEventEntersAfterDelayAndDisablesOnExit()
+    {
+        using var game = new Game("click New", "wait 5");
+        var trigger = Game.Find<TriggerEvent>();
+        Game.Teleport(54);
+        Assert.Single(Object.FindObjectsOfType<Enemy>());
+        game.Run("wait 35");
+        Assert.Contains("Player Entered a trigger.", game.Output);
+        Assert.Equal(2, Object.FindObjectsOfType<Enemy>().Length);
+        Assert.True(trigger.GetComponent<AudioSource>().isPlaying);
+        Game.Find<Door>("Door").Open(true);
+        Game.Teleport(60);
+        Assert.False(trigger.GetComponent<Collider2D>().enabled);
+        Assert.False(Game.Find<Door>("Door").open);
+    }
+
+    [Fact]
+    public void Job37_SoundAreaChangesTheMusic()
+    {
+        using var game = new Game("click New", "wait 5");
+        AudioSource music = MusicManager.music.GetComponents<AudioSource>()[1];
+        Assert.True(music.isPlaying);
+        Assert.Contains(music.clip, MusicManager.music.tracks);
+        Game.Teleport(48);
+        Assert.Equal("Cave", SoundManager.sound.mixer.currentSnapshot.name);
+        game.Run("wait 100");
+        AudioSource sound = SoundManager.sound.GetComponent<AudioSource>();
+        Assert.Equal(1, SoundManager.sound.soundIndex);
+        Assert.Same(SoundManager.sound.clips[1], sound.clip);
+        Assert.True(sound.isPlaying);
+        Time.timeScale = 0.5f;
+        game.Run("wait 1");
+        Assert.Equal(0.5f, sound.pitch);
+    }
+
+    [Fact]
+    public void Job38_EffectsMoveTheirObjects()
+    {
+        using var game = new Game("click New", "wait 5", "mouse 960 540");
+        Transform camera = Camera.main.transform.GetChild(0);
+        Transform fan = Game.Find<Turn>().transform, clouds = Game.Find<Parallaxing>().layers[0];
+        Vector3 cloudsAt = clouds.position;
+        Game.Teleport(170);
+        Game.Manager.screenShake = 1;
+        Renderer waterfall = Game.Find<AnimateTiledTexture>().GetComponent<Renderer>();
+        game.Run("wait 30");
+        Assert.NotEqual(Vector3.zero, camera.localPosition);
+        Assert.Equal(0, Mathf.Round(fan.rotation.eulerAngles.z) % 90);
+        Assert.NotEqual(cloudsAt.x, clouds.position.x);
+        Assert.Equal(new Vector2(0.5f, 0.5f), waterfall.sharedMaterial.GetTextureScale("_MainTex"));
+        Assert.NotEqual(Vector2.zero, waterfall.sharedMaterial.GetTextureOffset("_MainTex"));
+        Assert.Equal(new Vector2(6, 2), Game.Find<TextureScaleChange>().GetComponent<Renderer>().material.GetTextureScale("_MainTex"));
+        Assert.Equal(Camera.main.transform.position.x, Game.Find<MousePos>().transform.position.x, 2);
+        Assert.InRange(Game.Find<SpeedVariator>().GetComponent<Animator>().GetFloat("Speed"), 0.5f, 1.5f);
+        Assert.Equal(Camera.main.WorldToScreenPoint(Game.Find<Interactable>("Guide").transform.position), Game.Find<UIFollowObject>().pos);
+        Transform box = Game.Find<ObjectPos>("Box").transform;
+        box.position = new Vector3(118.04f, 0.123f, 0);
+        game.Run("wait 1");
+        Assert.Equal(118.0f, box.position.x, 3);
+        Assert.Equal(0, Object.FindObjectsOfType<TrailFader>().Count(f => f.GetComponent<LineRenderer>().endColor.a > 1));
+        Assert.NotNull(Game.Find<PolygonMesh2D>().GetComponent<PolygonCollider2D>());
+    }
+
+    [Fact]
+    public void Job39_SprinklerPutsOutTheFire()
+    {
+        using var game = new Game("click New", "wait 5");
+        ParticleSystem flames = Game.Find<ParticleSystem>("Flames");
+        Game.Teleport(109.5f);
+        game.Run("wait 20");
+        Assert.True(flames.isPlaying);
+        game.Run("press Use", "wait 20");
+        Assert.True(Game.Find<ParticleSystem>("Sprinkler").isPlaying);
+        Assert.False(flames.isPlaying || Game.Find<ParticleSystem>("Smoke").isPlaying);
+    }
+
+    [Fact]
+    public void Job40_CallsComputeTheirResults()
+    {
+        using var game = new Game();
+        Vector2[] square = { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1) };
+        Assert.Equal(-1, Area(square, new Triangulator(square).Triangulate()), 3);
+        var line = new GameObject("Line").AddComponent<LineRenderer>();
+        TrajectorySimulation.PhysicsCast(Vector2.zero, Vector2.right, 60, line, 3, 0);
+        Assert.Equal(3, line.positionCount);
+        Assert.True(line.GetPosition(2).x > line.GetPosition(1).x && line.GetPosition(2).y < line.GetPosition(1).y);
+        var body = new GameObject("Body").AddComponent<Rigidbody2D>();
+        body.transform.position = new Vector3(4, 0, 0);
+        body.AddExplosionForce(100, Vector3.zero, 10);
+        body.AddExplosionForce(100, Vector3.zero, 10, 2);
+        body.gravityScale = 0;
+        Host.Frames(2);
+        Assert.Equal(new Vector2((60 + 60) * 0.02f, 80 * 0.02f), body.velocity);
+        Random.InitState(3);
+        int hits = Enumerable.Range(0, 1000).Count(_ => GameManager.Chance(0.25f));
+        Assert.InRange(hits, 200, 300);
     }
 }
