@@ -220,7 +220,8 @@ public static class Scenes
         g.GetComponent<HealthBar>().healthPrefab = P2(holder, "Health Bar");
         var rb = g.GetComponent<Rigidbody2D>();
         rb.freezeRotation = true;
-        rb.drag = 1;
+        rb.mass = 5;
+        rb.drag = 0.2f;
     }
 
     static GameObject Enemy(string name, Transform holder, float x, int id)
@@ -554,10 +555,8 @@ public static class Scenes
         box.AddComponent<RoundPos>();
 
         Place(GameManager.control.bossPrefabs[0], 135);
-        GameObject healer = Make("Healer", null, 136.5f, 1, Props, "BossHealer");
-        var reach = healer.AddComponent<CircleCollider2D>();
-        reach.isTrigger = true;
-        reach.radius = 1.5f;
+        GameObject healer = Make("Healer", null, 135.8f, 0.5f, Props, "BossHealer");
+        healer.AddComponent<CircleCollider2D>().isTrigger = true;
         healer.AddComponent<BossHealer>().laser = healer.AddComponent<LineRenderer>();
         healer.AddComponent<Destroyable>().health = 20;
         healer.GetComponent<HealthBar>().healthPrefab = prefabs.Find("Health Bar").gameObject;

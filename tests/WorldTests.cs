@@ -34,6 +34,19 @@ public class WorldTests
     }
 
     [Fact]
+    public void Job25_EndlessEnemiesDropItemsByTheirId()
+    {
+        using var game = new Game("click Endless", "wait 5");
+        EnemySpawner spawner = Object.FindObjectsOfType<EnemySpawner>().Single(s => s.id == 2);
+        for (int i = 0; i < 6; i++) spawner.Spawn();
+        game.Run("wait 1");
+        foreach (Enemy enemy in Game.Manager.enemies.ToList()) enemy.Damage(500);
+        game.Run("wait 1");
+        Assert.Empty(Game.Manager.enemies);
+        Assert.InRange(Count<Item>(), 2, 8);
+    }
+
+    [Fact]
     public void Job26_EnemyBulletHitsThePlayer()
     {
         using var game = new Game("click New", "wait 5");
@@ -71,7 +84,7 @@ public class WorldTests
         int lowest = 100;
         for (int i = 0; i < 6000 && !attacks.All(a => game.Output.Contains("Boss Completed Attack " + a)); i++)
         {
-            if (i % 200 == 0) Game.Player.transform.position = boss.transform.position - new Vector3(i % 400 == 0 ? 5 : 1, 0, 0);
+            if (i % 200 == 0) Game.Player.transform.position = boss.transform.position + new Vector3((i % 400 == 0 ? 5 : 1) * (boss.transform.position.x < 135 ? 1 : -1), 0, 0);
             Host.Frame();
             lowest = System.Math.Min(lowest, Game.Data.health);
             Game.Data.health = 100;

@@ -1,0 +1,181 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class RuleTests
+{
+    [Fact]
+    public void DynamicDifficultyMovesOneTierAfterTwoWinsOrTwoDeaths()
+    {
+        using var game = new Game("click New", "wait 5");
+        GameManager gm = Game.Manager;
+        float After(int type)
+        {
+            gm.StartCoroutine(gm.GoToScene("LEVEL TUTORIAL", type));
+            game.Run("wait 3");
+            return gm.difficulty.enemyHealthMultiplier;
+        }
+        Assert.Equal(new[] { 1f, 1.5f, 1.5f, 0.5f }, new[] { After(1), After(1), After(2), After(2) });
+        gm.settings.difficulty = 0;
+        Assert.Equal(0.5f, After(2));
+        gm.settings.dynamicDifficulty = false;
+        gm.settings.difficulty = 2;
+        Assert.Equal(1.5f, After(1) + After(1) - 1.5f);
+        Assert.Equal(3, Game.Data.deaths);
+    }
+
+    [Fact]
+    public void ReloadDiscardsOrLoadsBulletByBullet()
+    {
+        using var game = new Game("click New", "wait 5");
+        Game.Data.gun = 0;
+        Game.Data.ammo[0] = 20;
+        Game.Data.ammoInClip[0] = 5;
+        Game.Manager.difficulty.discardBullets = true;
+        game.Run("press 2", "press Reload", "wait 70");
+        Assert.Equal(new[] { 16, 4 }, new[] { Game.Data.ammoInClip[0], Game.Data.ammo[0] });
+        Game.Data.gun = 3;
+        Game.Data.ammo[3] = 4;
+        Game.Data.ammoInClip[3] = 1;
+        game.Run("press 1", "press 2", "press Reload", "wait 35");
+        Assert.Equal(2, Game.Data.ammoInClip[3]);
+        game.Run("wait 100");
+        Assert.Equal(new[] { 4, 1 }, new[] { Game.Data.ammoInClip[3], Game.Data.ammo[3] });
+        Game.Data.ammo[3] = 10;
+        Game.Data.ammoInClip[3] = 2;
+        game.Run("wait 60", "press Reload", "wait 200");
+        Assert.Equal(new[] { 6, 6 }, new[] { Game.Data.ammoInClip[3], Game.Data.ammo[3] });
+    }
+
+    [Fact]
+    public void DoorRulesForKeysDisabledAndBossDoors()
+    {
+        using var game = new Game("click New", "wait 5");
+        Door special = Game.Find<Door>("Side Door"), blocked = Game.Find<Door>("Blocked Door"), boss = Game.Find<Door>("Boss Door");
+        Game.Data.keys = 1;
+        special.Open();
+        Assert.False(special.open);
+        Assert.Same(special.sounds[1], special.GetComponent<AudioSource>().clip);
+        Game.Data.specialKeys = 1;
+        special.Open();
+        Assert.True(special.open);
+        Assert.Equal(new[] { 1, 0 }, new[] { Game.Data.keys, Game.Data.specialKeys });
+        blocked.Open(true);
+        Assert.False(blocked.open);
+        Assert.Same(blocked.sounds[2], blocked.GetComponent<AudioSource>().clip);
+        boss.Open();
+        Assert.False(boss.open);
+        Game.Find<Boss>().Die();
+        boss.Open();
+        Assert.True(boss.open);
+        Door locked = Game.Find<Door>("Door");
+        Game.Data.keys = 0;
+        locked.Open(true);
+        Assert.True(locked.open);
+    }
+
+    [Fact]
+    public void SettingsTextThatIsNoNumberIsIgnored()
+    {
+        using var game = new Game("click Settings", "type Pixel Light Count 12", "type Pixel Light Count twelve", "type Pixel Light Count 99999999999");
+        Assert.Equal(12, Game.Manager.settings.pixelLightCount);
+        Assert.Equal(12, QualitySettings.pixelLightCount);
+    }
+
+    [Fact]
+    public void LoadWithNoSaveStartsANewGame()
+    {
+        using var game = new Game();
+        File.WriteAllText(game.Folder + "/Save.ken.json", "{\"player\":{\"scene\":\"LEVEL ENDLESS\",\"keys\":4}}");
+        game.Run("click Load", "wait 3");
+        Assert.Equal("LEVEL TUTORIAL", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal(0, Game.Data.keys);
+        Game.Manager.Load(true);
+        game.Run("wait 3");
+        Assert.Equal("LEVEL ENDLESS", Game.Data.scene);
+        Assert.Equal(4, Game.Data.keys);
+        Assert.Equal(100, Game.Data.health);
+    }
+
+    [Fact]
+    public void HealthBarStylesAndScreenBlood()
+    {
+        using var game = new Game("click Settings", "choose Health 2", "click Show Screen Blood", "click Back", "click New", "wait 5");
+        Game.Data.health = 50;
+        game.Run("wait 1");
+        Assert.False(Game.Gui.health.gameObject.activeSelf || Game.Gui.health2.gameObject.activeSelf);
+        Assert.Equal(Color.white, Game.Gui.damage.color);
+        Game.Manager.settings.healthBar = 0;
+        game.Run("wait 1");
+        Assert.Equal(new Color(0.5f, 0.5f, 1), Game.Gui.health.color);
+    }
+
+    [Fact]
+    public void DialogTakesTheChosenBranchOnce()
+    {
+        using var game = new Game("click New", "wait 5");
+        Game.Teleport(21);
+        game.Run("press Use", "wait 200", "press 3", "wait 30");
+        Assert.DoesNotContain("Speech: Thank you!", game.Output);
+        game.Run("press 1", "wait 200");
+        Assert.Contains("Speech: Thank you!", game.Output);
+        Assert.Equal(5, Game.Data.reputation);
+        DialogGenerator talk = Game.Find<DialogGenerator>("Guide");
+        Assert.Equal(new[] { "No" }, talk.dialog.branches.Select(b => b.answer));
+        Game.Teleport(15);
+        Game.Teleport(21);
+        game.Run("press Use", "wait 200", "press 1", "wait 200");
+        Assert.Contains("Speech: Too bad.", game.Output);
+        Assert.Equal(0, Game.Data.reputation);
+    }
+
+    [Fact]
+    public void TriangulatorWindsClockwiseWhicheverWayThePointsRun()
+    {
+        Vector2[] ell = { new Vector2(0, 0), new Vector2(2, 0), new Vector2(2, 1), new Vector2(1, 1), new Vector2(1, 2), new Vector2(0, 2) };
+        Vector2[] reversed = ell.Reverse().ToArray();
+        Assert.Equal(-3, WorldTests.Area(ell, new Triangulator(ell).Triangulate()), 3);
+        Assert.Equal(-3, WorldTests.Area(reversed, new Triangulator(reversed).Triangulate()), 3);
+        Assert.Empty(new Triangulator(new[] { Vector2.zero, Vector2.one }).Triangulate());
+    }
+
+    [Fact]
+    public void SemiAutomaticFiresOncePerPressAutomaticWhileHeld()
+    {
+        using var game = new Game("click New", "wait 5");
+        Game.Data.gun = 0;
+        Game.Data.ammoInClip[0] = 10;
+        game.Run("press 2", "hold Fire1", "wait 60", "release Fire1");
+        Assert.Equal(9, Game.Data.ammoInClip[0]);
+        Game.Data.gun = 5;
+        Game.Data.ammoInClip[5] = 10;
+        game.Run("press 1", "press 2", "hold Fire1", "wait 60", "release Fire1");
+        Assert.InRange(Game.Data.ammoInClip[5], 4, 6);
+    }
+
+    [Fact]
+    public void ItemKeptOnPickupIsDisabled()
+    {
+        using var game = new Game("click New", "wait 5");
+        Item key = Game.Find<Item>("Item Key");
+        key.destroyOnPickup = false;
+        Game.Teleport(3);
+        game.Run("press Use", "wait 40", "press Use", "wait 2");
+        Assert.True(key != null && key.disabled);
+        Assert.Same(key.sprites[2], key.GetComponent<SpriteRenderer>().sprite);
+        Assert.Equal(1, Game.Data.keys);
+    }
+
+    [Fact]
+    public void CoverHidesThePlayerFromEnemies()
+    {
+        using var game = new Game("click New", "wait 5");
+        Game.Teleport(22);
+        Enemy enemy = Game.Find<Enemy>();
+        enemy.transform.position = new Vector3(28, 0, 0);
+        game.Run("wait 600");
+        Assert.Equal(0, enemy.cooldown);
+    }
+}
