@@ -79,6 +79,8 @@ public static class Scenes
         gm.postProcessing.profile.AddSettings<Vignette>();
         gm.postProcessing.profile.AddSettings<Bloom>();
         gm.postProcessing.profile.AddSettings<ColorGrading>();
+        gm.playerData.ammo = new int[7];
+        gm.playerData.ammoInClip = new int[7];
         gm.difficulties = new[] { Tier("Easy", 0.5f, 0.8f, 75, false), Tier("Normal", 1, 1, 50, false), Tier("Hard", 1.5f, 1.2f, 25, true) };
         GameObject prefabs = Make("Prefabs", root.transform);
         prefabs.SetActive(false);
@@ -623,6 +625,8 @@ public static class Scenes
             return s;
         }
         EnemySpawner left = Spawner(-15, 1), right = Spawner(30, 2);
+        for (int i = 0; i < 3; i++)
+            Object.Instantiate(GameManager.control.itemPrefabs[new[] { 6, 14, 8 }[i]], new Vector3(3 + 3 * i, 0, 0), Quaternion.identity);
         foreach (float x in new[] { 0f, 20f })
         {
             var zone = Make("Spawn Zone", null, x, 1, IgnoreRaycast).AddComponent<TriggerEvent>();

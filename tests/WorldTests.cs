@@ -40,10 +40,11 @@ public class WorldTests
         EnemySpawner spawner = Object.FindObjectsOfType<EnemySpawner>().Single(s => s.id == 2);
         for (int i = 0; i < 6; i++) spawner.Spawn();
         game.Run("wait 1");
+        int items = Count<Item>();
         foreach (Enemy enemy in Game.Manager.enemies.ToList()) enemy.Damage(500);
         game.Run("wait 1");
         Assert.Empty(Game.Manager.enemies);
-        Assert.InRange(Count<Item>(), 2, 8);
+        Assert.InRange(Count<Item>() - items, 2, 8);
     }
 
     [Fact]
