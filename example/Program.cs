@@ -52,7 +52,7 @@ public static class Host
             foreach (ParticleSystem particles in Object.FindObjectsOfType<ParticleSystem>())
             {
                 RaycastHit2D hit = Physics2D.Raycast(particles.transform.position, particles.transform.right, 5f, ~(1 << Scenes.PlayerLayer | 1 << particles.gameObject.layer | 4));
-                if (particles.isPlaying && hit) particles.Collide(hit.collider, hit.point);
+                if (particles.isPlaying && hit) particles.Collide(hit.collider);
             }
     }
 

@@ -177,7 +177,7 @@ public static class Scenes
         {
             gunName = name, type = type, damage = damage, ammoPerClip = clip, reloadTime = reload, reloadPerBullet = perBullet, bulletAmount = bullets,
             itemSprite = new Sprite(), ammoSprite = new Sprite(), clipSprite = new Sprite(), shotSound = Clip(), noAmmoSound = Clip(),
-            reloadSound = Clip(), startReloadSound = Clip(), endReloadSound = Clip(), bulletPrefab = bullet, muzzleFlashPrefab = P2(holder, "Muzzle Flash"),
+            reloadSound = Clip(), startReloadSound = Clip(), endReloadSound = Clip(), bulletPrefab = bullet, muzzleFlashPrefab = Find(holder, "Muzzle Flash"),
             clipPrefab = casing, bulletCasingPrefab = casing, spread = 0.01f, spreadPerShot = 1.25f, fireRate = 5,
         };
         gm.guns = new[]
@@ -198,38 +198,37 @@ public static class Scenes
             item.sprites = Sprites(3);
             return item.gameObject;
         }).ToArray();
-        gm.enemyPrefabs = new[] { Enemy("Grunt", holder, 0, 0), Enemy("Spitter", holder, 0, 1), Enemy("Brute", holder, 0, 2) };
-        gm.bossPrefabs = new[] { Boss(holder, 0) };
-        gm.destroyablePrefabs = new[] { Crate("Crate", holder, 0, 0), Crate("Barrel", holder, 0, 1) };
-        gm.throwablePrefabs = new[] { Throwable(holder, 0) };
+        gm.enemyPrefabs = new[] { Enemy("Grunt", holder, 0), Enemy("Spitter", holder, 1), Enemy("Brute", holder, 2) };
+        gm.bossPrefabs = new[] { Boss(holder) };
+        gm.destroyablePrefabs = new[] { Crate("Crate", holder, holder, 0, 0), Crate("Barrel", holder, holder, 0, 1) };
+        gm.throwablePrefabs = new[] { Throwable(holder) };
     }
 
-    static GameObject P2(Transform holder, string name) => holder.Find(name).gameObject;
+    static GameObject Find(Transform prefabs, string name) => prefabs.Find(name).gameObject;
 
-    static GameObject Character(string name, Transform parent, float x, int layer, string tag, float height)
+    static GameObject Character(string name, Transform prefabs, int layer, string tag, float height)
     {
-        GameObject g = Make(name, parent, x, 0, layer, tag);
+        GameObject g = Make(name, prefabs, 0, 0, layer, tag);
         Make("Head", g.transform, 0, height - 0.3f, layer, "Head").AddComponent<CircleCollider2D>().isTrigger = true;
         Box(g, 0.8f, height - 0.6f, (height - 0.6f) / 2);
         g.AddComponent<SpriteRenderer>();
         return g;
     }
 
-    static void Body(GameObject g, Transform holder)
+    static void Body(GameObject g, Transform prefabs)
     {
         g.AddComponent<AudioSource>();
         g.AddComponent<AudioSource>();
-        g.GetComponent<HealthBar>().healthPrefab = P2(holder, "Health Bar");
+        g.GetComponent<HealthBar>().healthPrefab = Find(prefabs, "Health Bar");
         var rb = g.GetComponent<Rigidbody2D>();
         rb.freezeRotation = true;
         rb.mass = 5;
         rb.drag = 0.2f;
     }
 
-    static GameObject Enemy(string name, Transform holder, float x, int id)
+    static GameObject Enemy(string name, Transform prefabs, int id)
     {
-        Transform prefabs = holder.name == "Prefabs" ? holder : GameManager.control.transform.Find("Prefabs");
-        GameObject g = Character(name, holder, x, EnemyLayer, "Enemy", 2);
+        GameObject g = Character(name, prefabs, EnemyLayer, "Enemy", 2);
         var enemy = g.AddComponent<Enemy>();
         Body(g, prefabs);
         enemy.id = id;
@@ -242,22 +241,21 @@ public static class Scenes
         enemy.layerMask = Mask(GroundLayer, PlayerLayer);
         enemy.raycastOffset = new Vector3(0, 1, 0);
         enemy.shot = Make("Shot", g.transform, 0.5f, 1.2f).transform;
-        enemy.bloodHitPrefab = P2(prefabs, "Blood");
+        enemy.bloodHitPrefab = Find(prefabs, "Blood");
         enemy.footstepSounds = Clips(3);
         enemy.deathSound = enemy.hurtSound = enemy.headShotSound = Clip();
         enemy.attacks = new[]
         {
             new EnemyAttack { name = "Claw", type = global::Enemy.AttackType.Melee, delayAmount = 1, damage = 10, speed = 0.3f },
-            new EnemyAttack { name = "Spit", type = global::Enemy.AttackType.Projectile, delayAmount = 2, damage = 5, speed = 1, prefab = P2(prefabs, "Enemy Bullet") },
-            new EnemyAttack { name = "Slam", type = id == 2 ? global::Enemy.AttackType.Slam : global::Enemy.AttackType.Melee, delayAmount = 2, damage = 15, speed = 0.5f, prefab = P2(prefabs, "Debris") },
+            new EnemyAttack { name = "Spit", type = global::Enemy.AttackType.Projectile, delayAmount = 2, damage = 5, speed = 1, prefab = Find(prefabs, "Enemy Bullet") },
+            new EnemyAttack { name = "Slam", type = id == 2 ? global::Enemy.AttackType.Slam : global::Enemy.AttackType.Melee, delayAmount = 2, damage = 15, speed = 0.5f, prefab = Find(prefabs, "Debris") },
         };
         g.transform.localScale = new Vector3(-1, 1, 1);
         return g;
     }
 
-    static GameObject Boss(Transform holder, float x)
+    static GameObject Boss(Transform prefabs)
     {
-        Transform prefabs = holder.name == "Prefabs" ? holder : GameManager.control.transform.Find("Prefabs");
         GameObject dead = Make("Dead Boss", prefabs);
         dead.AddComponent<Animator>();
         GameObject body = Make("Body", dead.transform, 0, 0, EnemyLayer, "DeadBoss");
@@ -266,14 +264,14 @@ public static class Scenes
         body.AddComponent<Animator>();
         body.AddComponent<AudioSource>();
         var talk = body.AddComponent<DialogGenerator>();
-        talk.speechBubblePrefab = P2(prefabs, "Bubble");
+        talk.speechBubblePrefab = Find(prefabs, "Bubble");
         talk.talkOnStart = true;
         talk.dialog = Branch(null, 0, "Spare me...");
         var deadBoss = body.AddComponent<DeadBoss>();
         deadBoss.dieDialog = "Why...";
         deadBoss.dieSound = Clip();
 
-        GameObject g = Character("Warden", holder, x, EnemyLayer, "Boss", 3);
+        GameObject g = Character("Warden", prefabs, EnemyLayer, "Boss", 3);
         var boss = g.AddComponent<Boss>();
         Body(g, prefabs);
         boss.health = 100;
@@ -285,9 +283,9 @@ public static class Scenes
         boss.raycastOffset = new Vector3(0, 1.5f, 0);
         boss.shot = Make("Shot", g.transform, 0.6f, 2).transform;
         boss.laser = Make("Laser", g.transform, 0.6f, 2.2f).transform;
-        boss.bulletPrefab = P2(prefabs, "Enemy Bullet");
-        boss.laserPrefab = P2(prefabs, "Laser");
-        boss.summonPrefab = P2(prefabs, "Summon");
+        boss.bulletPrefab = Find(prefabs, "Enemy Bullet");
+        boss.laserPrefab = Find(prefabs, "Laser");
+        boss.summonPrefab = Find(prefabs, "Summon");
         boss.deadBossPrefab = dead;
         boss.deathSound = boss.hurtSound = boss.headShotSound = Clip();
         boss.attacks = new List<Attack>
@@ -301,27 +299,25 @@ public static class Scenes
         return g;
     }
 
-    static GameObject Crate(string name, Transform parent, float x, int id)
+    static GameObject Crate(string name, Transform parent, Transform prefabs, float x, int id)
     {
-        Transform prefabs = parent.name == "Prefabs" ? parent : GameManager.control.transform.Find("Prefabs");
         GameObject g = Make(name, parent, x, 0, Props, "Destroyable");
         Box(g, 1, 1, 0.5f);
         g.AddComponent<SpriteRenderer>();
         g.AddComponent<Rigidbody2D>().mass = 2;
         var crate = g.AddComponent<Destroyable>();
-        g.GetComponent<HealthBar>().healthPrefab = P2(prefabs, "Health Bar");
+        g.GetComponent<HealthBar>().healthPrefab = Find(prefabs, "Health Bar");
         crate.id = id;
         crate.health = 30 - 10 * id;
         crate.layerMask = Mask(PlayerLayer, EnemyLayer, Props);
-        crate.instantiatePrefab = P2(prefabs, id == 0 ? "Debris" : "Explosion");
+        crate.instantiatePrefab = Find(prefabs, id == 0 ? "Debris" : "Explosion");
         if (id == 1) crate.onDestroy.AddListener(crate.Explode);
         return g;
     }
 
-    static GameObject Throwable(Transform parent, float x)
+    static GameObject Throwable(Transform prefabs)
     {
-        Transform prefabs = parent.name == "Prefabs" ? parent : GameManager.control.transform.Find("Prefabs");
-        GameObject g = Make("Vase", parent, x, 0, Props);
+        GameObject g = Make("Vase", prefabs, 0, 0, Props);
         Box(g, 0.8f, 0.8f, 0.4f);
         g.AddComponent<CircleCollider2D>().isTrigger = true;
         g.AddComponent<SpriteRenderer>();
@@ -331,10 +327,10 @@ public static class Scenes
         var sound = g.AddComponent<CollisionSound>();
         sound.threshold = 2;
         sound.hitSound = sound.slideSound = Clip();
-        sound.hitPrefab = sound.slidePrefab = P2(prefabs, "Debris");
+        sound.hitPrefab = sound.slidePrefab = Find(prefabs, "Debris");
         var breaks = g.AddComponent<CollisionBreak>();
         breaks.smashThreshold = 8;
-        breaks.smashPrefab = P2(prefabs, "Debris");
+        breaks.smashPrefab = Find(prefabs, "Debris");
         return g;
     }
 
@@ -472,16 +468,13 @@ public static class Scenes
         return (Make("Objects").transform, environment.transform);
     }
 
+    // A prefab instance standing in the scene.
+    static void Place(GameObject prefab, float x) => Object.Instantiate(prefab, new Vector3(x, 0, 0), Quaternion.identity).name = prefab.name;
+
     static void Tutorial()
     {
         var (objects, environment) = Level(200, 46);
         Transform prefabs = GameManager.control.transform.Find("Prefabs");
-        GameObject Place(GameObject prefab, float x)
-        {
-            GameObject g = Object.Instantiate(prefab, new Vector3(x, 0, 0), Quaternion.identity);
-            g.name = prefab.name;
-            return g;
-        }
         int[] first = { 0, 6, 5, 7, 8 }, rest = { 1, 2, 3, 4, 9, 10, 11, 12, 13, 14, 15, 16, 17 };
         for (int i = 0; i < first.Length; i++) Place(GameManager.control.itemPrefabs[first[i]], 3 + 3 * i);
         for (int i = 0; i < rest.Length; i++) Place(GameManager.control.itemPrefabs[rest[i]], 62 + 3 * i);
@@ -493,7 +486,7 @@ public static class Scenes
 
         var guide = Switch("Guide", 21);
         var talk = guide.gameObject.AddComponent<DialogGenerator>();
-        talk.speechBubblePrefab = prefabs.Find("Bubble").gameObject;
+        talk.speechBubblePrefab = Find(prefabs, "Bubble");
         talk.dialog = Branch(null, 0, "Will you help us?", Branch("Yes", 5, "Thank you!"), Branch("No", -5, "Too bad."));
         var hint = new GameObject("Guide Marker", typeof(RectTransform)).AddComponent<UIFollowObject>();
         hint.transform.SetParent(GameObject.FindObjectOfType<GameGuiManager>().transform, false);
@@ -516,13 +509,13 @@ public static class Scenes
         area.snapshot = new AudioMixerSnapshot { name = "Cave", audioMixer = SoundManager.sound.mixer };
         var radio = Trigger<DialogGenerator>("Radio", 50, 2, 2);
         radio.useTrigger = true;
-        radio.speechBubblePrefab = prefabs.Find("Bubble").gameObject;
+        radio.speechBubblePrefab = Find(prefabs, "Bubble");
         radio.dialog = Branch(null, 0, "Static...");
 
         var spawner = Make("Spawner", null, 58).AddComponent<EnemySpawner>();
         spawner.id = 1;
         spawner.healthMultiplier = 2;
-        spawner.spawnPrefab = prefabs.Find("Summon").gameObject;
+        spawner.spawnPrefab = Find(prefabs, "Summon");
         var trigger = Make("Spawn Trigger", null, 54, 1, IgnoreRaycast).AddComponent<TriggerEvent>();
         trigger.gameObject.AddComponent<AudioSource>().clip = Clip();
         trigger.GetComponent<CircleCollider2D>().isTrigger = true;
@@ -561,7 +554,7 @@ public static class Scenes
         healer.AddComponent<CircleCollider2D>().isTrigger = true;
         healer.AddComponent<BossHealer>().laser = healer.AddComponent<LineRenderer>();
         healer.AddComponent<Destroyable>().health = 20;
-        healer.GetComponent<HealthBar>().healthPrefab = prefabs.Find("Health Bar").gameObject;
+        healer.GetComponent<HealthBar>().healthPrefab = Find(prefabs, "Health Bar");
 
         GameObject old = Make("Old Boss", null, 160, 2, EnemyLayer);
         old.AddComponent<SpriteRenderer>();
@@ -569,9 +562,9 @@ public static class Scenes
         old.AddComponent<Rigidbody2D>().gravityScale = 0;
         Box(old, 2, 2);
         var oldBoss = old.AddComponent<BossOld>();
-        old.GetComponent<HealthBar>().healthPrefab = prefabs.Find("Health Bar").gameObject;
-        oldBoss.laser = Make("Laser", old.transform).gameObject;
-        oldBoss.laserBeamPrefab = prefabs.Find("Laser").gameObject;
+        old.GetComponent<HealthBar>().healthPrefab = Find(prefabs, "Health Bar");
+        oldBoss.laser = Make("Laser", old.transform);
+        oldBoss.laserBeamPrefab = Find(prefabs, "Laser");
         oldBoss.speed = 0.2f;
         oldBoss.detectionRange = 10;
         oldBoss.layerMask = Mask(GroundLayer, PlayerLayer, Props);
@@ -582,18 +575,18 @@ public static class Scenes
             new AttackOld { type = 0, id = 1, damage = 2, spread = 5, delay = 1 },
             new AttackOld { type = 0, id = 2, damage = 2, spread = 5, delay = 1 },
         };
-        oldBoss.destroyPrefab = new List<GameObject> { prefabs.Find("Explosion").gameObject };
+        oldBoss.destroyPrefab = new List<GameObject> { Find(prefabs, "Explosion") };
         foreach (float x in new[] { 155f, 165f })
         {
-            GameObject cell = Crate("Power Cell", environment, x, 0);
+            GameObject cell = Crate("Power Cell", environment, prefabs, x, 0);
             cell.GetComponent<Destroyable>().onDestroy.AddListener(() => oldBoss.Damage(100));
         }
 
         var fan = Make("Fan", null, 170, 4).AddComponent<Turn>();
         fan.speed = 90;
-        GameObject water2 = Make("Waterfall", null, 172, 3);
-        water2.AddComponent<MeshRenderer>().sharedMaterial = new Material();
-        water2.AddComponent<AnimateTiledTexture>();
+        GameObject waterfall = Make("Waterfall", null, 172, 3);
+        waterfall.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+        waterfall.AddComponent<AnimateTiledTexture>();
         GameObject banner = Make("Banner", null, 174, 3);
         banner.AddComponent<MeshRenderer>();
         banner.AddComponent<TextureScaleChange>().x = 3;
@@ -625,8 +618,8 @@ public static class Scenes
             return s;
         }
         EnemySpawner left = Spawner(-15, 1), right = Spawner(30, 2);
-        for (int i = 0; i < 3; i++)
-            Object.Instantiate(GameManager.control.itemPrefabs[new[] { 6, 14, 8 }[i]], new Vector3(3 + 3 * i, 0, 0), Quaternion.identity);
+        int[] weapons = { 6, 14, 8 };
+        for (int i = 0; i < weapons.Length; i++) Place(GameManager.control.itemPrefabs[weapons[i]], 3 + 3 * i);
         foreach (float x in new[] { 0f, 20f })
         {
             var zone = Make("Spawn Zone", null, x, 1, IgnoreRaycast).AddComponent<TriggerEvent>();

@@ -13,11 +13,9 @@ namespace UnityEngine
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public void SetBool(string name, bool value) => parameters[name] = value;
         public void SetTrigger(string name) => parameters[name] = true;
-        public void ResetTrigger(string name) => parameters.Remove(name);
         public void SetInteger(string name, int value) => parameters[name] = value;
         public void SetFloat(string name, float value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is true;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
         public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0;
     }
 
@@ -33,14 +31,12 @@ namespace UnityEngine
         public AudioClip clip;
         public float pitch = 1;
         public float volume = 1;
-        public bool loop;
-        public AudioMixerGroup outputAudioMixerGroup;
         float startedAt = float.NegativeInfinity;
 
         public void Play() => startedAt = Time.unscaledTime;
         public void Stop() => startedAt = float.NegativeInfinity;
         // Playing until the clip's length has passed.
-        public bool isPlaying => clip != null && (loop ? startedAt > float.NegativeInfinity : Time.unscaledTime - startedAt < clip.length);
+        public bool isPlaying => clip != null && Time.unscaledTime - startedAt < clip.length;
     }
 
     public class Sprite : Object { }
@@ -145,8 +141,6 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixerGroup : Object { }
-
     public class AudioMixer : Object
     {
         readonly Dictionary<string, float> values = new Dictionary<string, float>();
@@ -178,8 +172,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke()
         {
             foreach (UnityAction call in calls.ToList()) call();

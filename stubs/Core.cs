@@ -83,7 +83,6 @@ namespace UnityEngine
                 if (t != typeof(RectTransform)) AddComponent(t);
         }
 
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -129,7 +128,6 @@ namespace UnityEngine
             list.AddRange(g.GetComponents<T>());
             foreach (Transform c in g.transform.children) Collect(c.gameObject, list, inactive);
         }
-        public bool CompareTag(string t) => tag == t;
         public void SendMessage(string methodName, object value = null)
         {
             foreach (MonoBehaviour b in GetComponents<MonoBehaviour>())
@@ -144,7 +142,6 @@ namespace UnityEngine
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type t) => gameObject.GetComponent(t);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
@@ -155,7 +152,6 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled = true;
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -164,10 +160,9 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(c => c.root == routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(c => c == routine);
-        public void StopAllCoroutines() => Engine.StopCoroutine(c => c.owner == this);
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Transform parentTransform;
         internal List<Transform> children = new List<Transform>();
@@ -179,7 +174,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public int GetSiblingIndex() => parent == null ? Engine.objects.Where(g => g.transform.parent == null).ToList().IndexOf(gameObject) : parent.children.IndexOf(this);
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
         public Transform Find(string n) => children.FirstOrDefault(c => c.name == n);
 
         public Vector3 lossyScale => parent == null ? localScale : Vector3.Scale(parent.lossyScale, localScale);
@@ -195,7 +189,6 @@ namespace UnityEngine
         }
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
@@ -305,15 +298,13 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine(message);
-        public static void LogError(object message) => Console.WriteLine(message);
         public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0) { }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0) { }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None }
     public static class Cursor
     {
         public static CursorLockMode lockState;
@@ -334,7 +325,6 @@ namespace UnityEngine
 
         public static bool GetButton(string name) => held.Contains(name);
         public static bool GetButtonDown(string name) => down.Contains(name);
-        public static bool GetKey(string name) => held.Contains(name);
         public static bool GetKeyDown(string name) => down.Contains(name);
         public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0f;
         public static float GetAxisRaw(string name) => GetAxis(name);
@@ -738,7 +728,7 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(int index)
         {
             var op = new AsyncOperation();
-            if (index < 0 || index >= scenes.Count) { Debug.LogError("Scene couldn't be loaded: " + index); return op; }
+            if (index < 0 || index >= scenes.Count) { Debug.Log("Scene couldn't be loaded: " + index); return op; }
             Engine.pendingLoad = (index, op, false);
             return op;
         }

@@ -58,12 +58,7 @@ namespace UnityEngine.Rendering.PostProcessing
     public class ParameterOverride<T>
     {
         public T value;
-        public bool overrideState;
-        public void Override(T x)
-        {
-            overrideState = true;
-            value = x;
-        }
+        public void Override(T x) => value = x;
     }
     public class BoolParameter : ParameterOverride<bool> { }
     public class FloatParameter : ParameterOverride<float> { }

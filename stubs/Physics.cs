@@ -80,7 +80,6 @@ namespace UnityEngine
         public float mass = 1;
         public float gravityScale = 1;
         public float drag;
-        public bool isKinematic;
         public bool freezeRotation;
         Vector2 force;
         internal Vector2 before;
@@ -101,11 +100,10 @@ namespace UnityEngine
             Vector2 v = velocity + (Physics2D.gravity * gravityScale + force / mass) * dt;
             force = Vector2.zero;
             if (drag > 0) v *= 1 / (1 + dt * drag);
-            if (isKinematic) { v = velocity; }
             var own = live.Where(c => !c.isTrigger && c.attachedRigidbody == this).ToList();
             for (int axis = 0; axis < 2; axis++)
             {
-                float d = (axis == 0 ? v.x : v.y) * dt, allowed = isKinematic ? d : Physics2D.Sweep(own, statics, d, axis);
+                float d = (axis == 0 ? v.x : v.y) * dt, allowed = Physics2D.Sweep(own, statics, d, axis);
                 Vector3 p = transform.position;
                 if (axis == 0) p.x += allowed; else p.y += allowed;
                 transform.position = p;
@@ -124,7 +122,6 @@ namespace UnityEngine
         public Vector2 normal;
         public float distance;
         public Transform transform => collider?.transform;
-        public Rigidbody2D rigidbody => collider?.attachedRigidbody;
         public static implicit operator bool(RaycastHit2D h) => h.collider != null;
     }
 
@@ -137,12 +134,8 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider;
-        public Collider2D otherCollider;
         public Vector2 relativeVelocity;
         public ContactPoint2D[] contacts;
-        public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
-        public Rigidbody2D rigidbody => collider.attachedRigidbody;
     }
 
     public static class Physics2D
@@ -307,7 +300,6 @@ namespace UnityEngine
             return new Collision2D
             {
                 collider = other,
-                otherCollider = self,
                 relativeVelocity = Velocity(other) - Velocity(self),
                 contacts = new[] { new ContactPoint2D { point = point, normal = (sc - point).normalized } },
             };
@@ -323,23 +315,21 @@ namespace UnityEngine
 
     public struct ParticleCollisionEvent
     {
-        public Vector3 intersection;
         public Component colliderComponent;
     }
 
     public class ParticleSystem : Component
     {
         public bool isPlaying = true;
-        public bool isStopped => !isPlaying;
         readonly List<ParticleCollisionEvent> events = new List<ParticleCollisionEvent>();
 
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
 
         // The host reports a particle of this system hitting a collider, as the engine's particle step would.
-        public void Collide(Collider2D other, Vector3 point)
+        public void Collide(Collider2D other)
         {
-            events.Add(new ParticleCollisionEvent { intersection = point, colliderComponent = other });
+            events.Add(new ParticleCollisionEvent { colliderComponent = other });
             foreach (MonoBehaviour b in GetComponents<MonoBehaviour>()) Engine.Call(b, "OnParticleCollision", other.gameObject);
             foreach (MonoBehaviour b in other.GetComponents<MonoBehaviour>()) Engine.Call(b, "OnParticleCollision", gameObject);
             events.Clear();
