@@ -200,7 +200,14 @@ public static class Scenes
         }).ToArray();
         gm.enemyPrefabs = new[] { Enemy("Grunt", holder, 0), Enemy("Spitter", holder, 1), Enemy("Brute", holder, 2) };
         gm.bossPrefabs = new[] { Boss(holder) };
-        gm.destroyablePrefabs = new[] { Crate("Crate", holder, holder, 0, 0), Crate("Barrel", holder, holder, 0, 1) };
+        GameObject healer = Make("Healer", holder, 0, 0.5f, Props, "BossHealer");
+        healer.AddComponent<CircleCollider2D>().isTrigger = true;
+        healer.AddComponent<BossHealer>().laser = healer.AddComponent<LineRenderer>();
+        var life = healer.AddComponent<Destroyable>();
+        life.id = 2;
+        life.health = 20;
+        healer.GetComponent<HealthBar>().healthPrefab = Find(holder, "Health Bar");
+        gm.destroyablePrefabs = new[] { Crate("Crate", holder, holder, 0, 0), Crate("Barrel", holder, holder, 0, 1), healer };
         gm.throwablePrefabs = new[] { Throwable(holder) };
     }
 
@@ -469,7 +476,7 @@ public static class Scenes
     }
 
     // A prefab instance standing in the scene.
-    static void Place(GameObject prefab, float x) => Object.Instantiate(prefab, new Vector3(x, 0, 0), Quaternion.identity).name = prefab.name;
+    static void Place(GameObject prefab, float x) => Object.Instantiate(prefab, new Vector3(x, prefab.transform.localPosition.y, 0), Quaternion.identity).name = prefab.name;
 
     static void Tutorial()
     {
@@ -550,11 +557,7 @@ public static class Scenes
         box.AddComponent<RoundPos>();
 
         Place(GameManager.control.bossPrefabs[0], 135);
-        GameObject healer = Make("Healer", null, 135.8f, 0.5f, Props, "BossHealer");
-        healer.AddComponent<CircleCollider2D>().isTrigger = true;
-        healer.AddComponent<BossHealer>().laser = healer.AddComponent<LineRenderer>();
-        healer.AddComponent<Destroyable>().health = 20;
-        healer.GetComponent<HealthBar>().healthPrefab = Find(prefabs, "Health Bar");
+        Place(GameManager.control.destroyablePrefabs[2], 135.8f);
 
         GameObject old = Make("Old Boss", null, 160, 2, EnemyLayer);
         old.AddComponent<SpriteRenderer>();

@@ -678,12 +678,14 @@ namespace UnityEngine
             if (obj is GameObject g)
             {
                 foreach (Transform c in g.transform.children.ToList()) DestroyNow(c.gameObject, messages);
+                foreach (Collider2D c in g.components.OfType<Collider2D>().ToList()) Physics2D.Forget(c);
                 foreach (Component c in g.components.ToList()) DestroyNow(c, messages);
                 g.transform.parent?.children.Remove(g.transform);
                 objects.Remove(g);
             }
             else if (obj is Component c)
             {
+                if (c is Collider2D col) Physics2D.Forget(col);
                 if (messages && c is MonoBehaviour b && b.awoken) Call(b, "OnDestroy");
                 c.gameObject.components.Remove(c);
                 if (c is MonoBehaviour mb) behaviours.Remove(mb);

@@ -279,6 +279,17 @@ namespace UnityEngine
             contacts = now;
         }
 
+        // A collider that goes away ends its overlaps while its object still stands.
+        internal static void Forget(Collider2D c)
+        {
+            foreach (var pair in contacts.Keys.Where(k => ReferenceEquals(k.Item1, c) || ReferenceEquals(k.Item2, c)).ToList())
+            {
+                bool trigger = contacts[pair];
+                contacts.Remove(pair);
+                Send(pair.Item1, pair.Item2, trigger, "Exit2D");
+            }
+        }
+
         static void Send(Collider2D a, Collider2D b, bool trigger, string when)
         {
             if (trigger)

@@ -50,9 +50,11 @@ public class Game : IDisposable
         Host.Frames(2);
     }
 
+    // An exception the engine caught and logged in the game's code fails the test too.
     public void Dispose()
     {
         Console.SetOut(console);
         Directory.Delete(Folder, true);
+        Assert.DoesNotContain("Exception: ", Output);
     }
 }

@@ -178,4 +178,17 @@ public class RuleTests
         game.Run("wait 600");
         Assert.Equal(0, enemy.cooldown);
     }
+
+    [Fact]
+    public void AimingHalvesSpeedWhenTheDifficultySaysSo()
+    {
+        using var game = new Game("click New", "wait 5");
+        Game.Data.gun = 0;
+        game.Run("press 2", "axis Horizontal 1", "wait 5");
+        Assert.True(Game.Player.aiming);
+        Assert.Equal(8, Game.Player.GetComponent<Rigidbody2D>().velocity.x);
+        Game.Manager.difficulty.aimingSlowsPlayer = true;
+        game.Run("wait 2");
+        Assert.Equal(4, Game.Player.GetComponent<Rigidbody2D>().velocity.x);
+    }
 }
