@@ -177,7 +177,6 @@ namespace UnityEngine
             return v + t * q.w + Vector3.Cross(u, t);
         }
 
-        public override string ToString() => $"({x:F3}, {y:F3}, {z:F3}, {w:F3})";
     }
 
     public struct Color
@@ -189,7 +188,6 @@ namespace UnityEngine
         public static Color red => new Color(1, 0, 0);
         public static Color green => new Color(0, 1, 0);
         public static Color clear => new Color(0, 0, 0, 0);
-        public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
     }
 
     public static class Mathf
