@@ -31,7 +31,7 @@ public class PlayerTests
         Assert.Equal(0, Game.Player.equipped);
         game.Run("axis Mouse ScrollWheel 0.1", "wait 1", "axis Mouse ScrollWheel 0");
         Assert.Equal(1, Game.Player.equipped);
-        Assert.Same(Game.Manager.guns[1 - 1].itemSprite, Game.Gui.item.sprite);
+        Assert.Same(Game.Manager.guns[0].itemSprite, Game.Gui.item.sprite);
     }
 }
 

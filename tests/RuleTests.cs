@@ -191,4 +191,28 @@ public class RuleTests
         game.Run("wait 2");
         Assert.Equal(4, Game.Player.GetComponent<Rigidbody2D>().velocity.x);
     }
+
+    [Fact]
+    public void BulletsHitBossesDeadBossesEnemyBulletsAndDestroyables()
+    {
+        using var game = new Game("click New", "wait 5");
+        Game.Data.gun = 0;
+        Game.Data.ammoInClip[0] = 16;
+        game.Run("press 2", "mouse 1920 540", "wait 20");
+        GameObject Shoot(GameObject prefab, float y = 0)
+        {
+            GameObject target = Object.Instantiate(prefab, new Vector3(5, y, 0), Quaternion.identity);
+            game.Run("wait 2", "press Fire1", "wait 20");
+            return target;
+        }
+        Boss boss = Shoot(Game.Manager.bossPrefabs[0]).GetComponent<Boss>();
+        Assert.Equal(100 - 18, boss.health);
+        Object.Destroy(boss.gameObject);
+        Assert.Equal(30 - 18, Shoot(Game.Manager.destroyablePrefabs[0], 0.6f).GetComponent<Destroyable>().health);
+        Assert.True(Shoot(boss.deadBossPrefab).GetComponentInChildren<DeadBoss>().GetComponent<Animator>().GetBool("Die"));
+        Assert.Equal(1, Game.Data.bossesKilled);
+        Animator spit = Object.Instantiate(Game.Manager.enemyPrefabs[1].GetComponent<Enemy>().attacks[1].prefab, new Vector3(5, 1.3f, 0), Quaternion.identity).GetComponent<Animator>();
+        game.Run("wait 2", "press Fire1", "wait 5");
+        Assert.True(spit.GetBool("Die"));
+    }
 }
