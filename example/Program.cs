@@ -72,7 +72,7 @@ public static class Host
         string rest = string.Join(" ", w.Skip(1));
         string last = w[w.Length - 1], name = string.Join(" ", w.Skip(1).Take(w.Length - 2));
         float Number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
-        SettingsMenuManager settings = Object.FindObjectOfType<SettingsMenuManager>();
+        SettingsMenuManager Settings() => Object.FindObjectOfType<SettingsMenuManager>();
         switch (w[0])
         {
             case "wait": Frames(w.Length > 1 ? int.Parse(w[1]) : 1); break;
@@ -87,9 +87,9 @@ public static class Host
                 button.onClick.Invoke();
                 Frame();
                 break;
-            case "slide": Named<Slider>(name).value = Number(last); settings.SlideValue(name); break;
-            case "type": Named<TMP_InputField>(name).text = last; settings.InputValue(name); break;
-            case "choose": Named<TMP_Dropdown>(name).value = int.Parse(last); settings.DropdownValue(name); break;
+            case "slide": Named<Slider>(name).value = Number(last); Settings().SlideValue(name); break;
+            case "type": Named<TMP_InputField>(name).text = last; Settings().InputValue(name); break;
+            case "choose": Named<TMP_Dropdown>(name).value = int.Parse(last); Settings().DropdownValue(name); break;
             default: Console.WriteLine("Unknown command: " + w[0]); break;
         }
     }

@@ -52,7 +52,7 @@ namespace UnityEngine
             Engine.Instantiate(original, parent, instantiateInWorldSpace, null, null);
 
         public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj, true);
+        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -158,8 +158,7 @@ namespace UnityEngine
     {
         internal bool awoken, started;
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(c => c.root == routine);
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(c => c == routine);
+        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(routine);
     }
 
     public class Transform : Component
@@ -267,7 +266,6 @@ namespace UnityEngine
         {
             WaitForSeconds _ => Time.time >= resumeAt,
             WaitUntil u => u.predicate(),
-            Coroutine c => c.done,
             AsyncOperation op => op.isDone,
             _ => true,
         };
@@ -543,7 +541,7 @@ namespace UnityEngine
             Broadcast("LateUpdate");
             Input.EndFrame();
             foreach (var d in destroys.ToList())
-                if (d.time <= Time.time) { destroys.Remove(d); DestroyNow(d.obj, true); }
+                if (d.time <= Time.time) { destroys.Remove(d); DestroyNow(d.obj); }
             if (pendingLoad is var (index, op, ready))
             {
                 if (!ready) { op.progress = 0.9f; pendingLoad = (index, op, true); }
@@ -619,9 +617,9 @@ namespace UnityEngine
             return c;
         }
 
-        internal static void StopCoroutine(Func<Coroutine, bool> which)
+        internal static void StopCoroutine(IEnumerator routine)
         {
-            foreach (Coroutine c in coroutines.Where(which)) c.done = true;
+            foreach (Coroutine c in coroutines.Where(c => c.root == routine)) c.done = true;
         }
 
         internal static T Instantiate<T>(T original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot) where T : Object
@@ -672,21 +670,21 @@ namespace UnityEngine
             destroys.Add((obj, Time.time + t));
         }
 
-        internal static void DestroyNow(Object obj, bool messages)
+        internal static void DestroyNow(Object obj)
         {
             if (obj is null || obj.destroyed) return;
             if (obj is GameObject g)
             {
-                foreach (Transform c in g.transform.children.ToList()) DestroyNow(c.gameObject, messages);
+                foreach (Transform c in g.transform.children.ToList()) DestroyNow(c.gameObject);
                 foreach (Collider2D c in g.components.OfType<Collider2D>().ToList()) Physics2D.Forget(c);
-                foreach (Component c in g.components.ToList()) DestroyNow(c, messages);
+                foreach (Component c in g.components.ToList()) DestroyNow(c);
                 g.transform.parent?.children.Remove(g.transform);
                 objects.Remove(g);
             }
             else if (obj is Component c)
             {
                 if (c is Collider2D col) Physics2D.Forget(col);
-                if (messages && c is MonoBehaviour b && b.awoken) Call(b, "OnDestroy");
+                if (c is MonoBehaviour b && b.awoken) Call(b, "OnDestroy");
                 c.gameObject.components.Remove(c);
                 if (c is MonoBehaviour mb) behaviours.Remove(mb);
             }
@@ -695,7 +693,7 @@ namespace UnityEngine
 
         internal static void LoadScene(int index)
         {
-            foreach (GameObject g in objects.Where(g => g.transform.parent == null && !g.kept).ToList()) DestroyNow(g, true);
+            foreach (GameObject g in objects.Where(g => g.transform.parent == null && !g.kept).ToList()) DestroyNow(g);
             SceneManager.active = index;
             building = true;
             try { SceneManager.scenes[index].build(); }
