@@ -92,7 +92,7 @@ public class Bullet : MonoBehaviour
         }
         else if (hit.collider.tag == "DeadBoss")
         {
-            StartCoroutine(hit.collider.GetComponent<DeadBoss>().Die());
+            hit.collider.GetComponent<DeadBoss>()._Die();
             Instantiate(player.enemyHitPrefab, hit.point, Quaternion.LookRotation(transform.TransformDirection(Vector3.forward), hit.normal));
         }
         else if (hit.collider.tag == "EnemyBullet")

@@ -40,6 +40,7 @@ public class Door : MonoBehaviour
         data.locked = locked;
         data.special = special;
         data.open = open;
+        data.requireDeadBoss = requireDeadBoss;
         GameManager.control.saveData.doors.Add(data);
     }
 
@@ -69,12 +70,10 @@ public class Door : MonoBehaviour
                     if (special)
                     {
                         GameManager.control.playerData.specialKeys--;
-                        GameManager.control.Save(false);
                     }
                     else
                     {
                         GameManager.control.playerData.keys--;
-                        GameManager.control.Save(false);
                     }
                 }
                 audioSource.clip = sounds[0];
@@ -88,6 +87,8 @@ public class Door : MonoBehaviour
                 GetComponent<SpriteRenderer>().sortingLayerName = "Background";
                 GetComponent<SpriteRenderer>().sprite = sprites[2];
                 open = true;
+                if (locked)
+                    GameManager.control.Save(false);
                 onOpen.Invoke();
             }
             else

@@ -398,7 +398,7 @@ public class Enemy : MonoBehaviour
             if (collision.relativeVelocity.magnitude > .5)
             {
                 Door door = collision.collider.GetComponent<Door>();
-                door.Open(false);
+                door.Open(true);
             }
         }
     }

@@ -331,7 +331,9 @@ public class GameManager : MonoBehaviour
         else
         {
             string currentScene = playerData.scene;
+            int deaths = playerData.deaths;
             ResetPlayerData();
+            playerData.deaths = deaths;
             StartCoroutine(GoToScene(currentScene, 2));
         }
         GameManager.control.screenShake = 0;

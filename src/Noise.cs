@@ -21,6 +21,6 @@ public class Noise : MonoBehaviour
         Vector3 shakeFinal = new Vector3(shake.x * positionShakeAmount.x, shake.y * positionShakeAmount.y, shake.z * positionShakeAmount.z);
         transform.position += shakeFinal;
         transform.rotation *= Quaternion.Euler(shake.x * rotationShakeAmount.x, shake.y * rotationShakeAmount.y, shake.z * rotationShakeAmount.z);
-        lastShake = shake;
+        lastShake += shake;
     }
 }

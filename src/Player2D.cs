@@ -535,7 +535,7 @@ public class Player2D : MonoBehaviour
         Debug.Log("Reloading");
         if (gun.reloadPerBullet)
         {
-            int num = (GameManager.control.playerData.ammo[GameManager.control.playerData.gun] < gun.ammoPerClip) ? (GameManager.control.playerData.ammo[GameManager.control.playerData.gun] - GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun]) : (gun.ammoPerClip - GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun]);
+            int num = (GameManager.control.playerData.ammo[GameManager.control.playerData.gun] < gun.ammoPerClip) ? Mathf.Min(GameManager.control.playerData.ammo[GameManager.control.playerData.gun], gun.ammoPerClip - GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun]) : (gun.ammoPerClip - GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun]);
             if (gun.clipPrefab != null)
             {
                 for (int i = 0; i < num; i++)
@@ -566,7 +566,7 @@ public class Player2D : MonoBehaviour
             gameObject2.GetComponent<Rigidbody2D>().AddRelativeForce(new Vector2(UnityEngine.Random.Range(75, 125), UnityEngine.Random.Range(25, 75)));
         }
         PlaySound(gun.reloadSound);
-        int amount = GameManager.control.difficulty.discardBullets ? ((GameManager.control.playerData.ammo[GameManager.control.playerData.gun] < gun.ammoPerClip) ? GameManager.control.playerData.ammo[GameManager.control.playerData.gun] : gun.ammoPerClip) : ((GameManager.control.playerData.ammo[GameManager.control.playerData.gun] < gun.ammoPerClip) ? (GameManager.control.playerData.ammo[GameManager.control.playerData.gun] - GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun]) : (gun.ammoPerClip - GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun]));
+        int amount = GameManager.control.difficulty.discardBullets ? ((GameManager.control.playerData.ammo[GameManager.control.playerData.gun] < gun.ammoPerClip) ? GameManager.control.playerData.ammo[GameManager.control.playerData.gun] : gun.ammoPerClip) : ((GameManager.control.playerData.ammo[GameManager.control.playerData.gun] < gun.ammoPerClip) ? Mathf.Min(GameManager.control.playerData.ammo[GameManager.control.playerData.gun], gun.ammoPerClip - GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun]) : (gun.ammoPerClip - GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun]));
         yield return new WaitForSeconds(gun.reloadTime);
         GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun] = ((!GameManager.control.difficulty.discardBullets) ? (GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun] + amount) : amount);
         GameManager.control.playerData.ammo[GameManager.control.playerData.gun] -= amount;
@@ -741,7 +741,7 @@ public class Player2D : MonoBehaviour
                 gameObject2.GetComponentInChildren<Animator>().SetTrigger("Fade Out");
                 Destroy(gameObject2, 6f);
             }
-            else if (component.requireDeadBoss && GameManager.control.bosses.Count <= 0)
+            else if (component.requireDeadBoss && GameManager.control.bosses.Count > 0)
             {
                 GameObject gameObject3 = Instantiate(textPrefab, component.transform.position + new Vector3(0f, 3f), component.transform.rotation);
                 gameObject3.transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = "Kill the boss first.";

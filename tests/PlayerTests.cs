@@ -136,7 +136,9 @@ public class PlayerActionTests
         Assert.True(door.open);
         Assert.Equal(0, Game.Data.keys);
         Assert.False(door.GetComponent<Collider2D>().enabled);
-        Assert.True(System.IO.File.Exists(game.Folder + "/Save.ken"));
+        string save = System.IO.File.ReadAllText(game.Folder + "/Save.ken");
+        Assert.Contains("{\"index\":0,\"open\":true", save);
+        Assert.Contains("\"requireDeadBoss\":true", save);
         door.Close();
         Assert.False(door.open);
         Game.Find<Door>("Blocked Door").Disable();
@@ -144,7 +146,7 @@ public class PlayerActionTests
         game.Run("wait 35", "press Use");
         Assert.Contains("Speech: It's blocked from the other side.", game.Output);
         Game.Teleport(143.5f);
-        game.Run("wait 35", "press Use");
+        game.Run("axis Horizontal 1", "wait 20", "axis Horizontal 0");
         Assert.Contains("Speech: Kill the boss first.", game.Output);
     }
 

@@ -24,6 +24,12 @@ public class RuleTests
         gm.settings.difficulty = 2;
         Assert.Equal(1.5f, After(1) + After(1) - 1.5f);
         Assert.Equal(3, Game.Data.deaths);
+        gm.settings.dynamicDifficulty = true;
+        gm.StartCoroutine(gm.GoToScene("LEVEL ENDLESS"));
+        game.Run("wait 3");
+        Game.Player.Damage(100);
+        game.Run("wait 120");
+        Assert.Equal(4, Game.Data.deaths);
     }
 
     [Fact]
@@ -36,13 +42,18 @@ public class RuleTests
         Game.Manager.difficulty.discardBullets = true;
         game.Run("press 2", "press Reload", "wait 70");
         Assert.Equal(new[] { 16, 4 }, new[] { Game.Data.ammoInClip[0], Game.Data.ammo[0] });
+        Game.Manager.difficulty.discardBullets = false;
+        Game.Data.ammoInClip[0] = 14;
+        Game.Data.ammo[0] = 6;
+        game.Run("press Reload", "wait 70");
+        Assert.Equal(new[] { 16, 4 }, new[] { Game.Data.ammoInClip[0], Game.Data.ammo[0] });
         Game.Data.gun = 3;
         Game.Data.ammo[3] = 4;
         Game.Data.ammoInClip[3] = 1;
         game.Run("press 1", "press 2", "press Reload", "wait 35");
         Assert.Equal(2, Game.Data.ammoInClip[3]);
         game.Run("wait 100");
-        Assert.Equal(new[] { 4, 1 }, new[] { Game.Data.ammoInClip[3], Game.Data.ammo[3] });
+        Assert.Equal(new[] { 5, 0 }, new[] { Game.Data.ammoInClip[3], Game.Data.ammo[3] });
         Game.Data.ammo[3] = 10;
         Game.Data.ammoInClip[3] = 2;
         game.Run("wait 60", "press Reload", "wait 200");
@@ -71,9 +82,12 @@ public class RuleTests
         boss.Open();
         Assert.True(boss.open);
         Door locked = Game.Find<Door>("Door");
-        Game.Data.keys = 0;
-        locked.Open(true);
+        Enemy grunt = Game.Find<Enemy>();
+        grunt.transform.position = new Vector3(26.5f, 0, 0);
+        grunt.GetComponent<Rigidbody2D>().velocity = new Vector2(-10, 0);
+        game.Run("wait 5");
         Assert.True(locked.open);
+        Assert.Equal(1, Game.Data.keys);
     }
 
     [Fact]
@@ -209,8 +223,11 @@ public class RuleTests
         Assert.Equal(100 - 18, boss.health);
         Object.Destroy(boss.gameObject);
         Assert.Equal(30 - 18, Shoot(Game.Manager.destroyablePrefabs[0], 0.6f).GetComponent<Destroyable>().health);
-        Assert.True(Shoot(boss.deadBossPrefab).GetComponentInChildren<DeadBoss>().GetComponent<Animator>().GetBool("Die"));
+        DeadBoss dead = Shoot(boss.deadBossPrefab).GetComponentInChildren<DeadBoss>();
+        Assert.True(dead.GetComponent<Animator>().GetBool("Die"));
         Assert.Equal(1, Game.Data.bossesKilled);
+        game.Run("wait 300");
+        Assert.True(dead == null);
         Animator spit = Object.Instantiate(Game.Manager.enemyPrefabs[1].GetComponent<Enemy>().attacks[1].prefab, new Vector3(5, 1.3f, 0), Quaternion.identity).GetComponent<Animator>();
         game.Run("wait 2", "press Fire1", "wait 5");
         Assert.True(spit.GetBool("Die"));

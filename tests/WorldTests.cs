@@ -277,6 +277,8 @@ public class WorldTests
         Assert.Equal(118.0f, box.position.x, 3);
         Assert.Equal(0, Object.FindObjectsOfType<TrailFader>().Count(f => f.GetComponent<LineRenderer>().endColor.a > 1));
         Assert.NotNull(Game.Find<PolygonMesh2D>().GetComponent<PolygonCollider2D>());
+        game.Run("wait 60");
+        Assert.InRange(camera.localPosition.magnitude + Mathf.Abs(camera.localRotation.z), 0, 0.01f);
     }
 
     [Fact]
