@@ -93,7 +93,9 @@ public static class Scenes
         sm.mixer = new AudioMixer { name = "Mixer" };
         sound.AddComponent<AudioTimeScale>();
         GameObject music = Make("MusicManager");
-        music.AddComponent<AudioSource>();
+        var sting = music.AddComponent<AudioSource>();
+        sting.clip = Clip(3);
+        gm.onDie.AddListener(sting.Play);
         music.AddComponent<AudioSource>();
         music.AddComponent<MusicManager>().tracks = new List<AudioClip> { Clip(90), Clip(120) };
 
@@ -240,7 +242,7 @@ public static class Scenes
         Body(g, prefabs);
         enemy.id = id;
         enemy.health = 50 + 25 * id;
-        enemy.damage = 1;
+        enemy.damage = 2;
         enemy.detectionRange = 15;
         enemy.FOV = 120;
         enemy.coverMask = Mask(GroundLayer, PlayerLayer);
@@ -253,9 +255,9 @@ public static class Scenes
         enemy.deathSound = enemy.hurtSound = enemy.headShotSound = Clip();
         enemy.attacks = new[]
         {
-            new EnemyAttack { name = "Claw", type = global::Enemy.AttackType.Melee, delayAmount = 1, damage = 10, speed = 0.3f },
-            new EnemyAttack { name = "Spit", type = global::Enemy.AttackType.Projectile, delayAmount = 2, damage = 5, speed = 1, prefab = Find(prefabs, "Enemy Bullet") },
-            new EnemyAttack { name = "Slam", type = id == 2 ? global::Enemy.AttackType.Slam : global::Enemy.AttackType.Melee, delayAmount = 2, damage = 15, speed = 0.5f, prefab = Find(prefabs, "Debris") },
+            new EnemyAttack { name = "Claw", type = global::Enemy.AttackType.Melee, delayAmount = 1, damage = 5, speed = 0.3f },
+            new EnemyAttack { name = "Spit", type = global::Enemy.AttackType.Projectile, delayAmount = 2, damage = 3, speed = 1, prefab = Find(prefabs, "Enemy Bullet") },
+            new EnemyAttack { name = "Slam", type = id == 2 ? global::Enemy.AttackType.Slam : global::Enemy.AttackType.Melee, delayAmount = 2, damage = 8, speed = 0.5f, prefab = Find(prefabs, "Debris") },
         };
         g.transform.localScale = new Vector3(-1, 1, 1);
         return g;
@@ -384,7 +386,7 @@ public static class Scenes
     }
 
     // The parts every level has: camera, HUD and menus, the player, ground and the two loaders.
-    static (Transform objects, Transform environment) Level(float length, float metal = 0)
+    static (Transform objects, Transform environment) Level(float length, float metal = 0, float drop = 0)
     {
         MainCamera();
         GameObject guiRoot = Make("GUI");
@@ -395,6 +397,7 @@ public static class Scenes
         gui.health = Img("Health", hud);
         gui.health2 = Img("Health Ring", hud);
         gui.damage = Img("Screen Blood", hud);
+        gui.damage.color = new Color(1, 1, 1, 0);
         gui.healSprite = new Sprite();
         gui.noteSprites = Sprites(2);
         gui.itemSprites = Sprites(3);
@@ -419,6 +422,7 @@ public static class Scenes
         gui.fadeFromStartTime = 1;
         gui.fadeFromStartSmoothing = 0.1f;
         gui.cameraParent = menu.cameraParent = Make("Cameras").transform;
+        gui.currentCamera = 0;
         pause.PauseMenu = Make("Pause Menu", guiRoot.transform);
         pause.PauseMenu.SetActive(false);
         menu.menus = new List<GameObject> { pause.PauseMenu, gui.note };
@@ -427,6 +431,7 @@ public static class Scenes
         Button("Save", pause.PauseMenu.transform, () => pause.Save(false));
         Button("Save JSON", pause.PauseMenu.transform, () => pause.Save(true));
         Button("Main Menu", pause.PauseMenu.transform, pause.MainMenu);
+        Button("Restart", pause.PauseMenu.transform, () => pause.GoToScene(SceneManager.GetActiveScene().name));
 
         GameObject player = Make("Player", null, 0, 0, PlayerLayer, "Player");
         Box(player, 0.8f, 1.8f, 0.9f);
@@ -462,29 +467,38 @@ public static class Scenes
 
         GameObject wall = Make("Wall", null, -20, 0, GroundLayer, "Ground");
         Box(wall, 1, 20, 10);
-        Box(Make("Wall", null, length, 0, GroundLayer, "Ground"), 1, 20, 10);
-        float[] edges = metal > 0 ? new[] { -20, metal, metal + 10, length } : new[] { -20, length };
+        Box(Make("Wall", null, length, -10, GroundLayer, "Ground"), 1, 30, 15);
+        float end = drop > 0 ? drop : length;
+        float[] edges = metal > 0 ? new[] { -20, metal, metal + 10, end } : new[] { -20, end };
         for (int i = 0; i < edges.Length - 1; i++)
         {
             GameObject ground = Make(i % 2 == 0 ? "Ground" : "Metal Floor", null, (edges[i] + edges[i + 1]) / 2, -0.5f, GroundLayer, "Ground");
             Box(ground, edges[i + 1] - edges[i], 1);
             if (i % 2 == 1) ground.AddComponent<FootstepSoundOverride>().id = 2;
         }
+        if (drop > 0) Box(Make("Lower Ground", null, (drop + length) / 2, -10.5f, GroundLayer, "Ground"), length - drop, 1);
         GameObject environment = Make("Environment");
         environment.AddComponent<EnvironmentLoader>();
         return (Make("Objects").transform, environment.transform);
     }
 
     // A prefab instance standing in the scene.
-    static void Place(GameObject prefab, float x) => Object.Instantiate(prefab, new Vector3(x, prefab.transform.localPosition.y, 0), Quaternion.identity).name = prefab.name;
+    static GameObject Place(GameObject prefab, float x)
+    {
+        GameObject g = Object.Instantiate(prefab, new Vector3(x, prefab.transform.localPosition.y, 0), Quaternion.identity);
+        g.name = prefab.name;
+        return g;
+    }
 
     static void Tutorial()
     {
-        var (objects, environment) = Level(200, 46);
+        var (objects, environment) = Level(200, 46, 178);
         Transform prefabs = GameManager.control.transform.Find("Prefabs");
         int[] first = { 0, 6, 5, 7, 8 }, rest = { 1, 2, 3, 4, 9, 10, 11, 12, 13, 14, 15, 16, 17 };
         for (int i = 0; i < first.Length; i++) Place(GameManager.control.itemPrefabs[first[i]], 3 + 3 * i);
-        for (int i = 0; i < rest.Length; i++) Place(GameManager.control.itemPrefabs[rest[i]], 62 + 3 * i);
+        Item crate = null;
+        for (int i = 0; i < rest.Length; i++) crate = Place(GameManager.control.itemPrefabs[rest[i]], 62 + 3 * i).GetComponent<Item>();
+        crate.destroyOnPickup = false;
 
         var note = Trigger<Note>("Note", 18);
         note.title = "Welcome";
@@ -494,7 +508,11 @@ public static class Scenes
         var guide = Switch("Guide", 21);
         var talk = guide.gameObject.AddComponent<DialogGenerator>();
         talk.speechBubblePrefab = Find(prefabs, "Bubble");
-        talk.dialog = Branch(null, 0, "Will you help us?", Branch("Yes", 5, "Thank you!"), Branch("No", -5, "Too bad."));
+        talk.dialog = Branch(null, 0, "Will you help us?", Branch("Yes", 5, "Thank you!"), Branch("No", -5, "Too bad."),
+            Branch("Maybe", 0, "Come back soon."), Branch("Who are you?", 0, "I keep this cave."));
+        GameObject gift = Place(GameManager.control.itemPrefabs[3], 22);
+        gift.SetActive(false);
+        talk.dialog.branches[0].onTalk.AddListener(() => gift.SetActive(true));
         var hint = new GameObject("Guide Marker", typeof(RectTransform)).AddComponent<UIFollowObject>();
         hint.transform.SetParent(GameObject.FindObjectOfType<GameGuiManager>().transform, false);
         hint.target = guide.transform;
@@ -505,7 +523,7 @@ public static class Scenes
         Door("Side Door", objects, 101, true, true).gameObject.AddComponent<SideDoor>();
         Door blocked = Door("Blocked Door", objects, 113, false);
         blocked.disabled = true;
-        Door("Boss Door", objects, 145, false, false, true);
+        Door("Boss Door", objects, 145, false, false, true).onOpen.AddListener(blocked.Enable);
         Place(GameManager.control.throwablePrefabs[0], 28);
         Place(GameManager.control.destroyablePrefabs[0], 31);
         Place(GameManager.control.destroyablePrefabs[1], 34);
@@ -522,6 +540,8 @@ public static class Scenes
         var spawner = Make("Spawner", null, 58).AddComponent<EnemySpawner>();
         spawner.id = 1;
         spawner.healthMultiplier = 2;
+        spawner.damageMultiplier = 2;
+        spawner.speedMultiplier = 2;
         spawner.spawnPrefab = Find(prefabs, "Summon");
         var trigger = Make("Spawn Trigger", null, 54, 1, IgnoreRaycast).AddComponent<TriggerEvent>();
         trigger.gameObject.AddComponent<AudioSource>().clip = Clip();
@@ -556,8 +576,13 @@ public static class Scenes
         box.AddComponent<ObjectPos>();
         box.AddComponent<RoundPos>();
 
-        Place(GameManager.control.bossPrefabs[0], 135);
-        Place(GameManager.control.destroyablePrefabs[2], 135.8f);
+        var arena = Make("Arena Trigger", null, 122, 1, IgnoreRaycast).AddComponent<TriggerEvent>();
+        arena.GetComponent<CircleCollider2D>().isTrigger = true;
+        arena.onEnter.AddListener(blocked.Close);
+        arena.onEnter.AddListener(blocked.Disable);
+        Boss boss = Place(GameManager.control.bossPrefabs[0], 135).GetComponent<Boss>();
+        Destroyable healer = Place(GameManager.control.destroyablePrefabs[2], 135.8f).GetComponent<Destroyable>();
+        boss.onDie.AddListener(() => { if (healer) healer.Damage(100); });
 
         GameObject old = Make("Old Boss", null, 160, 2, EnemyLayer);
         old.AddComponent<SpriteRenderer>();
@@ -605,6 +630,7 @@ public static class Scenes
         variator.min = 0.5f;
         variator.max = 1.5f;
         var next = Trigger<NextLevel>("Exit", 185, 1, 3);
+        next.transform.position = new Vector3(185, -10, 0);
         next.level = "LEVEL ENDLESS";
         next.fadeTime = 1;
         next.fadeSmoothing = 0.25f;

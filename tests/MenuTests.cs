@@ -143,6 +143,11 @@ public class MenuTests
         Assert.Equal(1, Time.timeScale);
         game.Run("press Cancel", "click Resume");
         Assert.False(Game.Find<Menus.PauseMenuManager>().IsPaused);
+        GameGuiManager gui = Game.Gui;
+        game.Run("press Cancel", "click Restart", "wait 3");
+        Assert.NotSame(gui, Game.Gui);
+        Assert.Equal("LEVEL TUTORIAL", SceneManager.GetActiveScene().name);
+        Assert.Equal(1, Time.timeScale);
         game.Run("press Cancel", "click Main Menu", "wait 3");
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.True(Game.Manager.mainMenuAnim.GetBool("Skip"));

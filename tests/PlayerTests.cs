@@ -117,9 +117,14 @@ public class PlayerActionTests
         Assert.Equal(new[] { 1, 1, 3, 6 }, new[] { Game.Data.keys, Game.Data.specialKeys, Game.Data.healAmmo, Game.Data.gun });
         Assert.True(Game.Data.hasCandle && Game.Data.hasMedkit && Game.Data.hasBat);
         Assert.Equal(new[] { 96, 72, 144, 78, 71, 350, 20 }, Game.Data.ammo);
-        Assert.Empty(Object.FindObjectsOfType<Item>());
+        Item crate = Assert.Single(Object.FindObjectsOfType<Item>());
+        Assert.Same(crate.sprites[2], crate.GetComponent<SpriteRenderer>().sprite);
+        game.Run("press Use", "wait 35");
+        Assert.Equal(350, Game.Data.ammo[5]);
         Assert.Contains("Speech: Ammo Crate", game.Output);
-        Assert.Equal(350, JsonUtility.FromJson<SaveData>(System.IO.File.ReadAllText(game.Folder + "/Save.ken")).player.ammo[5]);
+        SaveData save = JsonUtility.FromJson<SaveData>(System.IO.File.ReadAllText(game.Folder + "/Save.ken"));
+        Assert.Equal(350, save.player.ammo[5]);
+        Assert.True(Assert.Single(save.items).disabled);
     }
 
     [Fact]
@@ -141,13 +146,19 @@ public class PlayerActionTests
         Assert.Contains("\"requireDeadBoss\":true", save);
         door.Close();
         Assert.False(door.open);
-        Game.Find<Door>("Blocked Door").Disable();
-        Game.Teleport(111.5f);
-        game.Run("wait 35", "press Use");
+        Game.Teleport(104);
+        game.Run("wait 35", "press Use", "wait 35");
+        Game.Teleport(122);
+        Game.Teleport(114.5f);
+        game.Run("press Use");
         Assert.Contains("Speech: It's blocked from the other side.", game.Output);
         Game.Teleport(143.5f);
         game.Run("axis Horizontal 1", "wait 20", "axis Horizontal 0");
         Assert.Contains("Speech: Kill the boss first.", game.Output);
+        Game.Find<Boss>().Die();
+        game.Run("axis Horizontal -1", "wait 10", "axis Horizontal 1", "wait 20", "axis Horizontal 0");
+        Assert.True(Game.Find<Door>("Boss Door").open);
+        Assert.False(Game.Find<Door>("Blocked Door").disabled);
     }
 
     [Fact]
@@ -201,11 +212,12 @@ public class PlayerActionTests
         using var game = new Game("click New", "wait 5");
         Game.Player.Damage(10);
         Assert.Equal(90, Game.Data.health);
-        Game.Teleport(5, 25);
-        game.Run("wait 120");
-        Assert.InRange(Game.Data.health, 40, 70);
+        Game.Teleport(179);
+        game.Run("wait 60");
+        Assert.InRange(Game.Data.health, 60, 70);
         Player2D before = Game.Player;
         Game.Player.Damage(100);
+        Assert.True(MusicManager.music.GetComponent<AudioSource>().isPlaying);
         game.Run("wait 120");
         Assert.True(before == null);
         Assert.Equal(100, Game.Data.health);

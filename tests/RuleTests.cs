@@ -120,7 +120,7 @@ public class RuleTests
         Game.Data.health = 50;
         game.Run("wait 1");
         Assert.False(Game.Gui.health.gameObject.activeSelf || Game.Gui.health2.gameObject.activeSelf);
-        Assert.Equal(Color.white, Game.Gui.damage.color);
+        Assert.Equal(0, Game.Gui.damage.color.a);
         Game.Manager.settings.healthBar = 0;
         game.Run("wait 1");
         Assert.Equal(new Color(0.5f, 0.5f, 1), Game.Gui.health.color);
@@ -131,17 +131,21 @@ public class RuleTests
     {
         using var game = new Game("click New", "wait 5");
         Game.Teleport(21);
-        game.Run("press Use", "wait 200", "press 3", "wait 30");
-        Assert.DoesNotContain("Speech: Thank you!", game.Output);
-        game.Run("press 1", "wait 200");
-        Assert.Contains("Speech: Thank you!", game.Output);
-        Assert.Equal(5, Game.Data.reputation);
+        game.Run("press Use", "wait 200", "press 4", "wait 200");
+        Assert.Contains("Speech: I keep this cave.", game.Output);
+        Game.Teleport(15);
+        Game.Teleport(21);
+        game.Run("press Use", "wait 200", "press 4", "wait 30");
+        Assert.True(Game.Manager.talkingToNpc);
+        game.Run("press 2", "wait 200");
+        Assert.Contains("Speech: Too bad.", game.Output);
+        Assert.Equal(-5, Game.Data.reputation);
         DialogGenerator talk = Game.Find<DialogGenerator>("Guide");
-        Assert.Equal(new[] { "No" }, talk.dialog.branches.Select(b => b.answer));
+        Assert.Equal(new[] { "Yes", "Maybe" }, talk.dialog.branches.Select(b => b.answer));
         Game.Teleport(15);
         Game.Teleport(21);
         game.Run("press Use", "wait 200", "press 1", "wait 200");
-        Assert.Contains("Speech: Too bad.", game.Output);
+        Assert.Contains("Speech: Thank you!", game.Output);
         Assert.Equal(0, Game.Data.reputation);
     }
 
@@ -167,19 +171,6 @@ public class RuleTests
         Game.Data.ammoInClip[5] = 10;
         game.Run("press 1", "press 2", "hold Fire1", "wait 60", "release Fire1");
         Assert.InRange(Game.Data.ammoInClip[5], 4, 6);
-    }
-
-    [Fact]
-    public void ItemKeptOnPickupIsDisabled()
-    {
-        using var game = new Game("click New", "wait 5");
-        Item key = Game.Find<Item>("Item Key");
-        key.destroyOnPickup = false;
-        Game.Teleport(3);
-        game.Run("press Use", "wait 40", "press Use", "wait 2");
-        Assert.True(key != null && key.disabled);
-        Assert.Same(key.sprites[2], key.GetComponent<SpriteRenderer>().sprite);
-        Assert.Equal(1, Game.Data.keys);
     }
 
     [Fact]

@@ -15,7 +15,7 @@ public class WorldTests
     [Fact]
     public void Job25_EnemySeesChasesAttacksAndDies()
     {
-        using var game = new Game("click New", "wait 5");
+        using var game = new Game("click Settings", "choose Difficulty 0", "click Back", "click New", "wait 5");
         Enemy enemy = Game.Find<Enemy>();
         Game.Teleport(31);
         for (int i = 0; i < 900 && enemy.cooldown < 400; i++) Host.Frame();
@@ -68,6 +68,8 @@ public class WorldTests
         game.Run("wait 40");
         Enemy spawned = Object.FindObjectsOfType<Enemy>().Single(e => e.id == 1);
         Assert.Equal(150, spawned.health);
+        Assert.Equal(4, spawned.damage);
+        Assert.InRange(spawned.speed.x, 8, 12);
         Assert.Equal(58, spawned.transform.position.x, 0);
         Assert.Contains(Object.FindObjectsOfType<SpriteRenderer>(), r => r.name == "Summon(Clone)");
     }
@@ -93,11 +95,11 @@ public class WorldTests
         Assert.All(attacks, a => Assert.Contains("Boss Completed Attack " + a, game.Output));
         Assert.True(lowest < 100);
         game.Run("wait 2");
-        int died = 0;
-        boss.onDie.AddListener(() => died++);
+        Destroyable healer = Game.Find<Destroyable>("Healer");
         Assert.Contains(Game.Manager.enemies, e => e.transform.position.x > 100);
         boss.Damage(500);
-        Assert.Equal(1, died);
+        game.Run("wait 1");
+        Assert.True(healer == null);
         Assert.DoesNotContain(Game.Manager.enemies, e => e.transform.position.x > 100);
         Assert.NotNull(Game.Find<DeadBoss>());
         Assert.Empty(Game.Manager.bosses);
@@ -145,13 +147,17 @@ public class WorldTests
         Game.Teleport(21);
         game.Run("press Use", "wait 200");
         Assert.Contains("Speech: Will you help us?", game.Output);
-        Assert.Contains("Answer 2: 2. No", game.Output);
+        Assert.Contains("Answer 4: 4. Who are you?", game.Output);
         Assert.Equal(2, Game.Gui.currentCamera);
-        game.Run("press 2", "wait 200");
-        Assert.Contains("Speech: Too bad.", game.Output);
-        Assert.Equal(-5, Game.Data.reputation);
+        game.Run("press 1", "wait 200");
+        Assert.Contains("Speech: Thank you!", game.Output);
+        Assert.Equal(5, Game.Data.reputation);
         Assert.Equal("", Game.Gui.answers[0].text);
         Assert.False(Game.Manager.talkingToNpc);
+        Assert.Equal(0, Game.Gui.currentCamera);
+        Game.Teleport(22);
+        game.Run("press Use", "wait 2");
+        Assert.Equal(1, Game.Data.healAmmo);
         Game.Teleport(50);
         game.Run("wait 2");
         Assert.Contains("Speech: Static...", game.Output);
@@ -207,7 +213,7 @@ public class WorldTests
     public void Job35_NextLevelFadesIntoTheNextScene()
     {
         using var game = new Game("click New", "wait 5");
-        Game.Teleport(185);
+        Game.Teleport(185, -10);
         game.Run("wait 2");
         Assert.True(Game.Gui.dark.gameObject.activeSelf);
         Assert.Equal("LEVEL TUTORIAL", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
@@ -219,7 +225,7 @@ public class WorldTests
     public void Job36_TriggerEventEntersAfterDelayAndDisablesOnExit()
     {
         using var game = new Game("click New", "wait 5");
-        var trigger = Game.Find<TriggerEvent>();
+        var trigger = Game.Find<TriggerEvent>("Spawn Trigger");
         Game.Teleport(54);
         Assert.Single(Object.FindObjectsOfType<Enemy>());
         game.Run("wait 35");
