@@ -233,6 +233,7 @@ public static class Scenes
         rb.freezeRotation = true;
         rb.mass = 5;
         rb.drag = 0.2f;
+        rb.sharedMaterial = new PhysicsMaterial2D { friction = 0 };
     }
 
     static GameObject Enemy(string name, Transform prefabs, int id)

@@ -1,6 +1,10 @@
 // Stand-in for Unity's 2D physics (UnityEngine): colliders, Rigidbody2D, the Physics2D queries,
 // the trigger and collision messages, and ParticleSystem's collision reports. Plain geometry:
-// circles and axis-aligned boxes, bodies stopped by solid colliders that have no body.
+// circles and axis-aligned boxes, bodies stopped by solid colliders that have no body. A body that
+// rests on such a collider has friction: each step its speed along the surface loses the friction
+// times the push of the support (the speed it stopped along the normal), not past zero. The friction
+// mixes the body's PhysicsMaterial2D with the support's as sqrt(a * b); a missing material, and every
+// support, has Unity's default 0.4.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -73,6 +77,11 @@ namespace UnityEngine
 
     public enum ForceMode2D { Force, Impulse }
 
+    public class PhysicsMaterial2D : Object
+    {
+        public float friction = Rigidbody2D.DefaultFriction;
+    }
+
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
@@ -81,6 +90,8 @@ namespace UnityEngine
         public float gravityScale = 1;
         public float drag;
         public bool freezeRotation;
+        public PhysicsMaterial2D sharedMaterial;
+        internal const float DefaultFriction = 0.4f;
         Vector2 force;
         internal Vector2 before;
 
@@ -107,11 +118,18 @@ namespace UnityEngine
                 Vector3 p = transform.position;
                 if (axis == 0) p.x += allowed; else p.y += allowed;
                 transform.position = p;
-                if (Math.Abs(allowed) < Math.Abs(d) - 1e-6f) { if (axis == 0) v.x = 0; else v.y = 0; }
+                if (Math.Abs(allowed) < Math.Abs(d) - 1e-6f) { if (axis == 0) v.x = 0; else { if (d < 0) v.x = Slow(v.x, -v.y); v.y = 0; } }
             }
             if (angularVelocity != 0 && !freezeRotation)
                 transform.rotation = Quaternion.Euler(0, 0, angularVelocity * dt) * transform.rotation;
             velocity = v;
+        }
+
+        // The speed along the surface after friction with a support that stopped `push` of speed.
+        float Slow(float along, float push)
+        {
+            float friction = (float)Math.Sqrt((sharedMaterial != null ? sharedMaterial.friction : DefaultFriction) * DefaultFriction);
+            return Math.Sign(along) * Math.Max(0, Math.Abs(along) - friction * push);
         }
     }
 

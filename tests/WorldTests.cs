@@ -174,6 +174,9 @@ public class WorldTests
         Assert.Equal(new[] { 49, 80 }, crates.Select(c => c.health));
         Assert.True(Game.Find<Throwable>().GetComponent<Rigidbody2D>().velocity.x > 0.5f);
         Assert.Equal(100, Game.Data.health);
+        game.Run("wait 90");
+        Assert.Equal(Vector2.zero, crates[0].GetComponent<Rigidbody2D>().velocity);
+        Assert.InRange(crates[0].transform.position.x, 28, 30);
     }
 
     [Fact]
