@@ -46,9 +46,9 @@ public class BlastDoor : MonoBehaviour
 
         RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.down, extendedLength, mask);
 
-        // A hit on mask within extendedLength replaces the target with the distance down to the
-        // hit point.
-        if(hit.collider != null){
+        // When the door extends, a hit on mask within extendedLength replaces the target with the
+        // distance down to the hit point.
+        if(open && hit.collider != null){
             target = transform.position.y - hit.point.y;
         }
 

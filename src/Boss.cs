@@ -110,7 +110,7 @@ public class Boss : MonoBehaviour
                 Vector2 vel = rb.velocity;
                 if (Vector2.Distance(transform.position, GameManager.control.player.transform.position) > 3)
                 {
-                    if (attackDelay < Time.time)
+                    if (attackDelay < Time.time && attacks.Exists(a => a.type != Attack.AttackType.Melee))
                     {
                         Attack attack = attacks[Random.Range(0, attacks.Count)];
                         while (attack.type == Attack.AttackType.Melee)
@@ -124,7 +124,7 @@ public class Boss : MonoBehaviour
                 }
                 else
                 {
-                    if (attackDelay < Time.time)
+                    if (attackDelay < Time.time && attacks.Exists(a => a.type == Attack.AttackType.Melee))
                     {
                         Attack attack = attacks[Random.Range(0, attacks.Count)];
                         while (attack.type != Attack.AttackType.Melee)
@@ -248,7 +248,7 @@ public class Boss : MonoBehaviour
         }
         else
         {
-            GetComponent<HealthBar>().healthDisplay =  health * 0.01f;
+            GetComponent<HealthBar>().healthDisplay =  (float)health / maxHealth;
         }
     }
 

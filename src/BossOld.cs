@@ -118,6 +118,7 @@ public class BossOld : MonoBehaviour
             else if (cr.id == 1)
             {
                 //360
+                float start = laser.transform.rotation.eulerAngles.z;
                 for (float angle = 0f; angle < 360 * cr.amount; angle += (12 * cr.spread))
                 {
                     var R = laser.transform.rotation;
@@ -141,15 +142,16 @@ public class BossOld : MonoBehaviour
                     {
                         GameObject beam = Instantiate(laserBeamPrefab, laser.transform.position, laser.transform.rotation);
                         beam.GetComponent<LineRenderer>().SetPosition(0, laser.transform.position);
-                        beam.GetComponent<LineRenderer>().SetPosition(1, transform.position + R * Vector2.right * 10);
+                        beam.GetComponent<LineRenderer>().SetPosition(1, laser.transform.position + R * Vector2.right * 10);
                     }
-                    laser.transform.rotation = Quaternion.Euler(0, 0, angle + R.z);
+                    laser.transform.rotation = Quaternion.Euler(0, 0, angle + start);
                     yield return new WaitForSeconds(0.05f * cr.delay);
                 }
             }
             else if (cr.id == 2)
             {
                 //360 x4
+                float start = laser.transform.rotation.eulerAngles.z;
                 for (float angle = 0f; angle < 360 * cr.amount; angle += (12 * cr.spread))
                 {
                     for (float i = 0f; i < 360; i += 90 * cr.spread)
@@ -174,9 +176,9 @@ public class BossOld : MonoBehaviour
                         {
                             GameObject beam = Instantiate(laserBeamPrefab, laser.transform.position, laser.transform.rotation);
                             beam.GetComponent<LineRenderer>().SetPosition(0, laser.transform.position);
-                            beam.GetComponent<LineRenderer>().SetPosition(1, transform.position + R * Vector2.right * 10);
+                            beam.GetComponent<LineRenderer>().SetPosition(1, laser.transform.position + R * Vector2.right * 10);
                         }
-                        laser.transform.rotation = Quaternion.Euler(0, 0, i + angle + R.z);
+                        laser.transform.rotation = Quaternion.Euler(0, 0, i + angle + start);
                     }
                     yield return new WaitForSeconds(0.05f * cr.delay);
                 }

@@ -19,7 +19,7 @@ public class CollisionSound : MonoBehaviour
             foreach (ContactPoint2D contact in collision.contacts)
             {
                 if (collision.collider.GetComponent<Rigidbody2D>() == null && GameManager.Chance(slideChance) && slidePrefab != null)
-                    Instantiate(slidePrefab, contact.point, Quaternion.Euler(contact.normal), transform);
+                    Instantiate(slidePrefab, contact.point, Quaternion.LookRotation(Vector3.forward, contact.normal), transform);
             }
             if (!GetComponent<AudioSource>().isPlaying)
             {
@@ -38,7 +38,7 @@ public class CollisionSound : MonoBehaviour
             foreach (ContactPoint2D contact in collision.contacts)
             {
                 if (hitPrefab != null)
-                    Instantiate(hitPrefab, contact.point, Quaternion.Euler(contact.normal));
+                    Instantiate(hitPrefab, contact.point, Quaternion.LookRotation(Vector3.forward, contact.normal));
             }
             if (!GetComponent<AudioSource>().isPlaying)
             {

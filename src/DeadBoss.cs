@@ -49,18 +49,17 @@ public class DeadBoss : MonoBehaviour
             anim.SetTrigger("Die");
 
             dialog.StopDialog();
-            dialog.currentDialog.branches.Clear();
-            dialog.currentDialog.dialog.Clear();
-            dialog.currentDialog.dialog.Add(dieDialog);
+            dialog.dialog.branches.Clear();
+            dialog.dialog.dialog.Clear();
+            dialog.dialog.dialog.Add(dieDialog);
             dialog.dialogNum = 0;
             dialog.StartDialog();
             GameManager.control.playerData.bossesKilled++;
-
-            GameManager.control.postProcessing.profile.RemoveSettings<ChromaticAberration>();
         }
         transform.parent.GetComponent<Animator>().SetTrigger("Die");
         yield return new WaitForSeconds(2f);
         Camera.main.transform.GetChild(0).GetComponent<Camera>().orthographicSize = .5f;
+        if (murder) GameManager.control.postProcessing.profile.RemoveSettings<ChromaticAberration>();
 
         Color col = new Color(1, 1, 1, 1);
         float a = .5f;

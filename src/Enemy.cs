@@ -152,7 +152,7 @@ public class Enemy : MonoBehaviour
         }
         else
         {
-            if (attackDelay < Time.time)
+            if (attackDelay < Time.time && System.Array.Exists(attacks, a => a.type != AttackType.Projectile))
             {
                 EnemyAttack attackType = attacks[Random.Range(0, attacks.Length)];
                 while (attackType.type != AttackType.Melee &&
@@ -266,7 +266,7 @@ public class Enemy : MonoBehaviour
             }
             RaycastHit2D groundRay = Physics2D.Raycast(transform.position, Vector2.down, .1f, layerMask);
             Vector2 normal = groundRay.normal;
-            Instantiate(attack.prefab, transform.position, Quaternion.Euler(normal));
+            Instantiate(attack.prefab, transform.position, Quaternion.LookRotation(Vector3.forward, normal));
 
             RaycastHit2D[] inRange = Physics2D.RaycastAll(transform.position + (Vector3)(normal * .1f), Vector3.ProjectOnPlane(Vector2.right, normal), 3f, layerMask);
             Debug.DrawRay(transform.position + (Vector3)(normal * .1f) + Vector3.left * 3f, Vector3.ProjectOnPlane(Vector2.right, normal) * 6f, Color.green, 3f);
@@ -332,7 +332,7 @@ public class Enemy : MonoBehaviour
         }
         // If endless mode, instantiate item
         if (GameManager.control.endlessMode && GameManager.Chance(1f*id / GameManager.control.enemyPrefabs.Length))
-            Instantiate(GameManager.control.itemPrefabs[Random.Range(0, GameManager.control.itemPrefabs.Length - 1)], transform.position, Quaternion.identity);
+            Instantiate(GameManager.control.itemPrefabs[Random.Range(0, GameManager.control.itemPrefabs.Length)], transform.position, Quaternion.identity);
         GameManager.control.enemies.Remove(this);
         Destroy(this);
     }

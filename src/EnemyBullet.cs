@@ -42,6 +42,7 @@ public class EnemyBullet : MonoBehaviour
         }
 
         Debug.DrawLine(transform.position, transform.position + transform.rotation * Vector2.up * .5f);
+        lastPos = transform.position;
     }
 
     public void Die()

@@ -61,6 +61,7 @@ public class GameGuiManager : MonoBehaviour {
 		// Item Sprite
 		if(id==-1) {
 			item.enabled = false;
+			showAmmo = false;
 		}
 		else {
 			item.enabled = true;

@@ -49,6 +49,7 @@ public class GameManager : MonoBehaviour
 
     [Header("Scene Load Data")]
     public bool loading;
+    private float lastSaveTime;
     [Range(0, 1)]
     public float screenShake = 0f;
     [Header("Settings")]
@@ -217,7 +218,8 @@ public class GameManager : MonoBehaviour
         Debug.Log("Saved Blast Door Data");
         playerData.scene = SceneManager.GetActiveScene().name;
         
-        playerData.time += Time.time;
+        playerData.time += Time.time - lastSaveTime;
+        lastSaveTime = Time.time;
         playerData.playerX = player.transform.position.x;
         playerData.playerY = player.transform.position.y;
         playerData.playerZ = player.transform.position.z;
@@ -290,6 +292,7 @@ public class GameManager : MonoBehaviour
             {
                 diff = oldTier + 1;
             }
+            difficulty = JsonUtility.FromJson<Difficulty>(JsonUtility.ToJson(difficulties[oldTier]));
             difficulty.enemyDamageMultiplier = difficulties[diff].enemyDamageMultiplier;
             difficulty.enemyHealthMultiplier = difficulties[diff].enemyHealthMultiplier;
             difficulty.enemySpeedMultiplier = difficulties[diff].enemySpeedMultiplier;
@@ -364,7 +367,7 @@ public class GameManager : MonoBehaviour
         QualitySettings.pixelLightCount = settings.pixelLightCount;
         RenderSettings.ambientLight = new Color(settings.ambientBrightness, settings.ambientBrightness, settings.ambientBrightness);
         Debug.Log("Set ambient brightness to " + settings.ambientBrightness);
-        difficulty = difficulties[settings.difficulty];
+        if (!settings.dynamicDifficulty || difficulty.name != difficulties[settings.difficulty].name) difficulty = difficulties[settings.difficulty];
         postProcessing.profile.TryGetSettings(out Vignette vig);
         vig.enabled.Override(settings.vignette);
         postProcessing.profile.TryGetSettings(out Bloom bal);

@@ -18,7 +18,7 @@ public class Item : MonoBehaviour
             Destroy(gameObject);
             return;
         }
-        GameManager.control.items.Add(this);
+        if (GameManager.control != null) GameManager.control.items.Add(this);
         GetComponent<SpriteRenderer>().sprite = sprites[0];
     }
     public void Save()

@@ -14,7 +14,7 @@ public class ObjectPos : MonoBehaviour
         {
             Destroy(gameObject);
         }
-        else
+        else if (GameManager.control != null)
             GameManager.control.objects.Add(this);
     }
 

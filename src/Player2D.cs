@@ -79,16 +79,16 @@ public class Player2D : MonoBehaviour
 
         if (shotOffset > 0f)
         {
-            shotOffset--;
+            shotOffset = Mathf.Max(shotOffset - 1f, 0f);
         }
         else if (shotOffset < 0f)
         {
-            shotOffset++;
+            shotOffset = Mathf.Min(shotOffset + 1f, 0f);
         }
 
         if (Input.GetButtonDown("Use") && pickups.Count > 0 && delay < Time.time)
         {
-            for (int i = 0; i < pickups.Count; i++)
+            for (int i = pickups.Count - 1; i >= 0; i--)
             {
                 Use(pickups[i]);
             }
@@ -110,7 +110,7 @@ public class Player2D : MonoBehaviour
                 gameObject.GetComponentInChildren<Animator>().SetTrigger("Fade Out");
                 Destroy(gameObject, 6f);
             }
-            else if (openableDoor.requireDeadBoss)
+            else if (openableDoor.requireDeadBoss && GameManager.control.bosses.Count > 0)
             {
                 GameObject gameObject = Instantiate(textPrefab, openableDoor.transform.position + new Vector3(0f, 3f), openableDoor.transform.rotation);
                 gameObject.transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = "Kill the boss first.";
@@ -122,7 +122,7 @@ public class Player2D : MonoBehaviour
         }
         else if (Input.GetButtonDown("Use") && interactions.Count > 0 && delay < Time.time)
         {
-            for (int j = 0; j < interactions.Count; j++)
+            for (int j = interactions.Count - 1; j >= 0; j--)
             {
                 Interact(interactions[j]);
             }
@@ -130,7 +130,7 @@ public class Player2D : MonoBehaviour
         }
         else if (Input.GetButtonDown("Use") && notes.Count > 0 && delay < Time.time)
         {
-            for (int k = 0; k < notes.Count; k++)
+            for (int k = notes.Count - 1; k >= 0; k--)
             {
                 Read(notes[k]);
             }
@@ -177,8 +177,8 @@ public class Player2D : MonoBehaviour
             Equip(-1);
             if (Input.GetButton("Aim") || GameManager.control.settings.disableClickToAim)
             {
-                float num = Screen.width / Camera.main.targetTexture.width;
-                float num2 = Screen.height / Camera.main.targetTexture.height;
+                float num = (float)Screen.width / Camera.main.targetTexture.width;
+                float num2 = (float)Screen.height / Camera.main.targetTexture.height;
                 Vector2 vector = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x / num, Input.mousePosition.y / num2, 1f)) - arms.position;
                 float num3 = Mathf.Atan2(vector.y, vector.x);
                 float num4 = 57.29578f * num3;
@@ -300,7 +300,7 @@ public class Player2D : MonoBehaviour
 
     public void Damage(int damage)
     {
-        if (GameManager.control.playerData.health >= 0)
+        if (GameManager.control.playerData.health > 0)
         {
             GameManager.control.screenShake = 1f;
             GameManager.control.playerData.health -= damage;
@@ -443,7 +443,7 @@ public class Player2D : MonoBehaviour
         }
         else if (item.id == 17)
         {
-            for (int i = 0; i < GameManager.control.playerData.ammo.Length - 1; i++) GameManager.control.playerData.ammo[i] += GameManager.control.guns[i].ammoPerClip * 3;
+            for (int i = 0; i < GameManager.control.playerData.ammo.Length; i++) GameManager.control.playerData.ammo[i] += GameManager.control.guns[i].ammoPerClip * 3;
         }
 
         PlaySound(itemSounds[item.sound]);
@@ -481,8 +481,8 @@ public class Player2D : MonoBehaviour
         items[1].gameObject.SetActive(true);
         anim.SetBool("Aiming", true);
         Debug.DrawLine(arms.transform.position, new Vector3(Camera.main.transform.GetChild(0).GetComponent<Camera>().ScreenToWorldPoint(new Vector3(Input.mousePosition.x * mouseMultiplier, Input.mousePosition.y * mouseMultiplier, 1f)).x - transform.position.x, Camera.main.transform.GetChild(0).GetComponent<Camera>().ScreenToWorldPoint(new Vector3(Input.mousePosition.x * mouseMultiplier, Input.mousePosition.y * mouseMultiplier, 1f)).y - transform.position.y - aimOffsetY));
-        float num = Screen.width / Camera.main.targetTexture.width;
-        float num2 = Screen.height / Camera.main.targetTexture.height;
+        float num = (float)Screen.width / Camera.main.targetTexture.width;
+        float num2 = (float)Screen.height / Camera.main.targetTexture.height;
         Vector2 vector = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x / num, Input.mousePosition.y / num2, 1f)) - arms.position;
         float num3 = Mathf.Atan2(vector.y, vector.x);
         float num4 = 57.29578f * num3;

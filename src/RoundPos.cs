@@ -18,11 +18,11 @@ public class RoundPos : MonoBehaviour {
 	public Vector3 amount = new Vector3(0.1f, 0.1f, 0.1f);
     
     private void Start(){
-		Round(this.transform.position);
+		Round(this.transform.position - offset);
 	}
 
 	private void LateUpdate() {
-		this.transform.position = Round(this.transform.position);
+		this.transform.position = Round(this.transform.position - offset);
     }
 
 	public Vector3 Round(Vector3 input) {

@@ -22,7 +22,7 @@ public class Throwable : MonoBehaviour
         {
             Destroy(this.gameObject);
         }
-        else
+        else if (GameManager.control != null)
             GameManager.control.throwables.Add(this);
     }
 

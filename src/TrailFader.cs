@@ -44,9 +44,8 @@ public class TrailFader : MonoBehaviour
         float t = 0;
         while(t <= 1)
         {
-            // The colour is forced to white, so only alpha carries over from the line's own
-            // colour.
-            lineColor = new Color(1f, 1f, 1f, t);
+            // Only alpha changes; the line keeps its own colour.
+            lineColor.a = t;
             line.startColor = lineColor;
             line.endColor = lineColor;
             if (changeSize)
@@ -71,7 +70,7 @@ public class TrailFader : MonoBehaviour
         float t = 1;
         while (t >= 0)
         {
-            lineColor = new Color(1f, 1f, 1f, t);
+            lineColor.a = t;
             line.startColor = lineColor;
             line.endColor = lineColor;
             yield return new WaitForSeconds(smoothing);

@@ -25,11 +25,15 @@ public class TrajectorySimulation : MonoBehaviour
 
             RaycastHit2D hit = Physics2D.Raycast(segments[i - 1], segMovement, segmentScale, mask);
 
-            // The point only advances when the ray along the new direction hits nothing within
-            // segmentScale.
+            // The point advances when the ray along the new direction hits nothing within
+            // segmentScale, and stops at the hit point when it does.
             if (hit.collider == null)
             {
                 segments[i] = segments[i - 1] + segMovement * rayCastDist;
+            }
+            else
+            {
+                segments[i] = hit.point;
             }
         }
 

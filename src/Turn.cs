@@ -10,6 +10,6 @@ public class Turn : MonoBehaviour
 
     private void Update()
     {
-        transform.rotation = Quaternion.Euler(0, 0, Mathf.Round((Time.time + GameManager.control.saveData.player.time) * speed/speed)*speed);
+        transform.rotation = Quaternion.Euler(0, 0, Mathf.Round(Time.time + GameManager.control.saveData.player.time)*speed);
     }
 }

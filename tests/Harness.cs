@@ -35,6 +35,9 @@ public class Game : IDisposable
         foreach (string line in lines) Host.Run(line);
     }
 
+    // False when the lines do not finish within ten seconds, as when the game hangs in a loop.
+    public bool Finishes(params string[] lines) => System.Threading.Tasks.Task.Run(() => Run(lines)).Wait(10000);
+
     public static void Teleport(float x, float y = 0)
     {
         Player.transform.position = new Vector3(x, y, 0);

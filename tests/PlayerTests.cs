@@ -58,6 +58,11 @@ public class PlayerActionTests
         Assert.Contains("Headshot Enemy", game.Output);
         game.Run("wait 30", "press Fire1");
         Assert.Same(Game.Manager.guns[0].noAmmoSound, Voice.clip);
+        game.Run("mouse 1900 900", "wait 30");
+        float aim = Game.Player.arms.rotation.eulerAngles.z;
+        Camera.main.targetTexture = new RenderTexture(1280, 720, 24);
+        game.Run("wait 30");
+        Assert.Equal(aim, Game.Player.arms.rotation.eulerAngles.z, 0);
     }
 
     [Fact]
@@ -116,7 +121,7 @@ public class PlayerActionTests
         }
         Assert.Equal(new[] { 1, 1, 3, 6 }, new[] { Game.Data.keys, Game.Data.specialKeys, Game.Data.healAmmo, Game.Data.gun });
         Assert.True(Game.Data.hasCandle && Game.Data.hasMedkit && Game.Data.hasBat);
-        Assert.Equal(new[] { 96, 72, 144, 78, 71, 350, 20 }, Game.Data.ammo);
+        Assert.Equal(new[] { 96, 72, 144, 78, 71, 350, 23 }, Game.Data.ammo);
         Item crate = Assert.Single(Object.FindObjectsOfType<Item>());
         Assert.Same(crate.sprites[2], crate.GetComponent<SpriteRenderer>().sprite);
         game.Run("press Use", "wait 35");
@@ -166,6 +171,7 @@ public class PlayerActionTests
     {
         using var game = new Game("click New", "wait 5");
         BlastDoor blast = Game.Find<BlastDoor>();
+        Game.Find<ObjectPos>("Box").transform.position = new Vector3(107, 0, 0);
         Game.Teleport(104);
         game.Run("press Use", "wait 60");
         Assert.True(blast.open);

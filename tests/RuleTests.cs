@@ -17,7 +17,7 @@ public class RuleTests
             game.Run("wait 3");
             return gm.difficulty.enemyHealthMultiplier;
         }
-        Assert.Equal(new[] { 1f, 1.5f, 1.5f, 0.5f }, new[] { After(1), After(1), After(2), After(2) });
+        Assert.Equal(new[] { 1f, 1.5f, 1f, 0.5f }, new[] { After(1), After(1), After(2), After(2) });
         gm.settings.difficulty = 0;
         Assert.Equal(0.5f, After(2));
         gm.settings.dynamicDifficulty = false;

@@ -31,6 +31,9 @@ public class WorldTests
         Assert.True(enemy == null);
         Game.Manager.Save();
         Assert.Empty(JsonUtility.FromJson<SaveData>(File.ReadAllText(game.Folder + "/Save.ken")).enemies);
+        Enemy spitter = Object.Instantiate(Game.Manager.enemyPrefabs[1], Game.Player.transform.position + Vector3.right, Quaternion.identity).GetComponent<Enemy>();
+        spitter.attacks = spitter.attacks.Where(a => a.type == Enemy.AttackType.Projectile).ToArray();
+        Assert.True(game.Finishes("wait 20"));
     }
 
     [Fact]
@@ -41,10 +44,12 @@ public class WorldTests
         for (int i = 0; i < 6; i++) spawner.Spawn();
         game.Run("wait 1");
         int items = Count<Item>();
+        Game.Manager.itemPrefabs = new[] { Game.Manager.itemPrefabs[0], Game.Manager.itemPrefabs[17] };
         foreach (Enemy enemy in Game.Manager.enemies.ToList()) enemy.Damage(500);
         game.Run("wait 1");
         Assert.Empty(Game.Manager.enemies);
         Assert.InRange(Count<Item>() - items, 2, 8);
+        Assert.Contains(Object.FindObjectsOfType<Item>(), i => i.id == 17);
     }
 
     [Fact]
@@ -58,6 +63,12 @@ public class WorldTests
         game.Run("wait 40");
         Assert.Equal(93, Game.Data.health);
         Assert.True(bullet == null);
+        bullet = Object.Instantiate(Game.Manager.enemyPrefabs[1].GetComponent<Enemy>().attacks[1].prefab, new Vector3(12, 1, 0), Quaternion.identity);
+        bullet.GetComponent<EnemyBullet>().damage = 7;
+        bullet.GetComponent<Rigidbody2D>().AddRelativeForce(new Vector2(1, 0), ForceMode2D.Impulse);
+        game.Run("wait 20");
+        Game.Teleport(13);
+        Assert.Equal(93, Game.Data.health);
     }
 
     [Fact]
@@ -103,6 +114,15 @@ public class WorldTests
         Assert.DoesNotContain(Game.Manager.enemies, e => e.transform.position.x > 100);
         Assert.NotNull(Game.Find<DeadBoss>());
         Assert.Empty(Game.Manager.bosses);
+        Boss melee = Object.Instantiate(Game.Manager.bossPrefabs[0], Game.Player.transform.position + new Vector3(5, 0, 0), Quaternion.identity).GetComponent<Boss>();
+        melee.health = 50;
+        melee.attacks.RemoveAll(a => a.type != Attack.AttackType.Melee);
+        Assert.True(game.Finishes("wait 20"));
+        melee.Damage(10);
+        Assert.Equal(0.8f, melee.GetComponent<HealthBar>().healthDisplay, 3);
+        melee.attacks[0].type = Attack.AttackType.Projectile;
+        Game.Player.transform.position = melee.transform.position + Vector3.right;
+        Assert.True(game.Finishes("wait 20"));
     }
 
     [Fact]
@@ -127,9 +147,13 @@ public class WorldTests
     {
         using var game = new Game("click New", "wait 5");
         Game.Teleport(130);
-        Game.Find<Boss>().Die();
+        Boss boss = Game.Find<Boss>();
+        boss.deadBossPrefab.transform.GetChild(0).GetComponent<DialogGenerator>().dialog.branches.Add(new DialogBranch { answer = "Mercy", dialog = new() { "Thank you." }, branches = new(), onTalk = new() });
+        boss.Die();
         game.Run("wait 5");
         Assert.Contains("Speech: Spare me...", game.Output);
+        game.Run("wait 80", "press 1", "wait 5");
+        Assert.Contains("Speech: Thank you.", game.Output);
         DeadBoss dead = Game.Find<DeadBoss>();
         dead.StartCoroutine(dead.Die());
         Assert.Contains("Speech: Why...", game.Output);
@@ -284,10 +308,14 @@ public class WorldTests
         box.position = new Vector3(118.04f, 0.123f, 0);
         game.Run("wait 1");
         Assert.Equal(118.0f, box.position.x, 3);
+        box.GetComponent<RoundPos>().offset = new Vector3(0, 0.3f, 0);
+        Game.Find<Turn>().speed = 0;
         Assert.Equal(0, Object.FindObjectsOfType<TrailFader>().Count(f => f.GetComponent<LineRenderer>().endColor.a > 1));
         Assert.NotNull(Game.Find<PolygonMesh2D>().GetComponent<PolygonCollider2D>());
         game.Run("wait 60");
         Assert.InRange(camera.localPosition.magnitude + Mathf.Abs(camera.localRotation.z), 0, 0.01f);
+        Assert.InRange(box.position.y, -0.5f, 0.5f);
+        Assert.Equal(0, fan.rotation.eulerAngles.z);
     }
 
     [Fact]
@@ -313,6 +341,9 @@ public class WorldTests
         TrajectorySimulation.PhysicsCast(Vector2.zero, Vector2.right, 60, line, 3, 0);
         Assert.Equal(3, line.positionCount);
         Assert.True(line.GetPosition(2).x > line.GetPosition(1).x && line.GetPosition(2).y < line.GetPosition(1).y);
+        new GameObject("Floor").AddComponent<BoxCollider2D>().size = new Vector2(20, 9);
+        TrajectorySimulation.PhysicsCast(new Vector2(0, 5), Vector2.right, 60, line, 3, -1);
+        Assert.Equal(4.5f, line.GetPosition(2).y, 2);
         var body = new GameObject("Body").AddComponent<Rigidbody2D>();
         body.transform.position = new Vector3(4, 0, 0);
         body.AddExplosionForce(100, Vector3.zero, 10);
