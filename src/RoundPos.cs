@@ -18,7 +18,7 @@ public class RoundPos : MonoBehaviour {
 	public Vector3 amount = new Vector3(0.1f, 0.1f, 0.1f);
     
     private void Start(){
-		Round(this.transform.position - offset);
+		Round(this.transform.position);
 	}
 
 	private void LateUpdate() {
