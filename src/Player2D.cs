@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using Menus;
@@ -98,24 +97,24 @@ public class Player2D : MonoBehaviour
         {
             if (openableDoor.locked && GameManager.control.playerData.keys < 1 && !openableDoor.special || openableDoor.locked && GameManager.control.playerData.specialKeys < 1 && openableDoor.special)
             {
-                GameObject gameObject = Instantiate(textPrefab, openableDoor.transform.position + new Vector3(0f, 3f), openableDoor.transform.rotation);
-                gameObject.transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = "It's Locked.";
-                gameObject.GetComponentInChildren<Animator>().SetTrigger("Fade Out");
-                Destroy(gameObject, 6f);
+                GameObject text = Instantiate(textPrefab, openableDoor.transform.position + new Vector3(0f, 3f), openableDoor.transform.rotation);
+                text.transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = "It's Locked.";
+                text.GetComponentInChildren<Animator>().SetTrigger("Fade Out");
+                Destroy(text, 6f);
             }
             else if (openableDoor.disabled)
             {
-                GameObject gameObject = Instantiate(textPrefab, openableDoor.transform.position + new Vector3(0f, 3f), openableDoor.transform.rotation);
-                gameObject.transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = "It's blocked from the other side.";
-                gameObject.GetComponentInChildren<Animator>().SetTrigger("Fade Out");
-                Destroy(gameObject, 6f);
+                GameObject text = Instantiate(textPrefab, openableDoor.transform.position + new Vector3(0f, 3f), openableDoor.transform.rotation);
+                text.transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = "It's blocked from the other side.";
+                text.GetComponentInChildren<Animator>().SetTrigger("Fade Out");
+                Destroy(text, 6f);
             }
             else if (openableDoor.requireDeadBoss && GameManager.control.bosses.Count > 0)
             {
-                GameObject gameObject = Instantiate(textPrefab, openableDoor.transform.position + new Vector3(0f, 3f), openableDoor.transform.rotation);
-                gameObject.transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = "Kill the boss first.";
-                gameObject.GetComponentInChildren<Animator>().SetTrigger("Fade Out");
-                Destroy(gameObject, 6f);
+                GameObject text = Instantiate(textPrefab, openableDoor.transform.position + new Vector3(0f, 3f), openableDoor.transform.rotation);
+                text.transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = "Kill the boss first.";
+                text.GetComponentInChildren<Animator>().SetTrigger("Fade Out");
+                Destroy(text, 6f);
             }
             openableDoor.Open(false);
             delay = Time.time + 0.5f;
@@ -162,10 +161,9 @@ public class Player2D : MonoBehaviour
             thrower.GetComponent<Rigidbody2D>().gravityScale = 0f;
             anim.SetBool("Holding", true);
             anim.SetBool("Heavy", throwable.heavy);
-            Collider2D[] components = thrower.GetComponents<Collider2D>();
-            foreach (Collider2D obj in components)
+            foreach (Collider2D col in thrower.GetComponents<Collider2D>())
             {
-                obj.enabled = false;
+                col.enabled = false;
             }
             thrower.GetComponent<Rigidbody2D>().angularVelocity = 0f;
         }
@@ -177,15 +175,14 @@ public class Player2D : MonoBehaviour
             Equip(-1);
             if (Input.GetButton("Aim") || GameManager.control.settings.disableClickToAim)
             {
-                float num = (float)Screen.width / Camera.main.targetTexture.width;
-                float num2 = (float)Screen.height / Camera.main.targetTexture.height;
-                Vector2 vector = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x / num, Input.mousePosition.y / num2, 1f)) - arms.position;
-                float num3 = Mathf.Atan2(vector.y, vector.x);
-                float num4 = 57.29578f * num3;
+                float scaleX = (float)Screen.width / Camera.main.targetTexture.width;
+                float scaleY = (float)Screen.height / Camera.main.targetTexture.height;
+                Vector2 direction = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x / scaleX, Input.mousePosition.y / scaleY, 1f)) - arms.position;
+                float angle = Mathf.Rad2Deg * Mathf.Atan2(direction.y, direction.x);
                 if (!thrower.heavy)
                 {
-                    arms.transform.rotation = Quaternion.Euler(0f, 0f, num4);
-                    thrower.transform.rotation = Quaternion.Euler(0f, 0f, num4);
+                    arms.transform.rotation = Quaternion.Euler(0f, 0f, angle);
+                    thrower.transform.rotation = Quaternion.Euler(0f, 0f, angle);
                 }
                 else
                 {
@@ -198,16 +195,15 @@ public class Player2D : MonoBehaviour
                 arms.transform.localScale = localScale;
                 thrower.transform.localScale = localScale;
                 Cursor.visible = false;
-                Debug.DrawRay(thrower.transform.position, Quaternion.Euler(0f, 0f, num4) * Vector2.right * 20f);
-                Rigidbody2D component = thrower.GetComponent<Rigidbody2D>();
+                Debug.DrawRay(thrower.transform.position, Quaternion.Euler(0f, 0f, angle) * Vector2.right * 20f);
+                Rigidbody2D body = thrower.GetComponent<Rigidbody2D>();
                 if (Input.GetButtonDown("Fire1"))
                 {
-                    component.gravityScale = 1f;
-                    component.AddForce(Quaternion.Euler(0f, 0f, num4) * Vector2.right * 5000f);
-                    Collider2D[] components = thrower.GetComponents<Collider2D>();
-                    foreach (Collider2D obj2 in components)
+                    body.gravityScale = 1f;
+                    body.AddForce(Quaternion.Euler(0f, 0f, angle) * Vector2.right * 5000f);
+                    foreach (Collider2D col in thrower.GetComponents<Collider2D>())
                     {
-                        obj2.enabled = true;
+                        col.enabled = true;
                     }
                     thrower = null;
                 }
@@ -252,10 +248,10 @@ public class Player2D : MonoBehaviour
             if (aiming) GameManager.gui.UpdateCamera(0);
             aiming = false;
             arms.transform.rotation = Quaternion.Euler(0f, 0f, 0f);
-            Vector3 localScale2 = arms.transform.localScale;
-            localScale2.x = 1f;
-            localScale2.y = 1f;
-            arms.transform.localScale = localScale2;
+            Vector3 localScale = arms.transform.localScale;
+            localScale.x = 1f;
+            localScale.y = 1f;
+            arms.transform.localScale = localScale;
             items[1].gameObject.SetActive(false);
             Cursor.visible = true;
             anim.SetBool("Aiming", false);
@@ -268,7 +264,7 @@ public class Player2D : MonoBehaviour
         if (Input.GetButtonDown("Reload") && delay < Time.time && equipped == 1 && GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun] < gun.ammoPerClip && GameManager.control.playerData.ammo[GameManager.control.playerData.gun] > 0)
         {
             StartCoroutine(Reload());
-            delay = Time.time + ((!gun.reloadPerBullet) ? gun.reloadTime : ((float)gun.ammoPerClip * gun.reloadTime));
+            delay = Time.time + ((!gun.reloadPerBullet) ? gun.reloadTime : (gun.ammoPerClip * gun.reloadTime));
         }
     }
 
@@ -283,17 +279,15 @@ public class Player2D : MonoBehaviour
         }
         else if (GetComponent<Rigidbody2D>().velocity.x > 0f)
         {
-            Vector3 localScale2 = transform.localScale;
-            localScale2.x = 1f;
-            transform.localScale = localScale2;
+            Vector3 localScale = transform.localScale;
+            localScale.x = 1f;
+            transform.localScale = localScale;
         }
         if (thrower == null) return;
-        Rigidbody2D component = thrower.GetComponent<Rigidbody2D>();
-        component.gravityScale = 1f;
-        Collider2D[] components = thrower.GetComponents<Collider2D>();
-        foreach (Collider2D obj in components)
+        thrower.GetComponent<Rigidbody2D>().gravityScale = 1f;
+        foreach (Collider2D col in thrower.GetComponents<Collider2D>())
         {
-            obj.enabled = true;
+            col.enabled = true;
         }
         thrower = null;
     }
@@ -314,19 +308,19 @@ public class Player2D : MonoBehaviour
 
     public void PlaySound(AudioClip sound)
     {
-        audioSources[0].pitch = UnityEngine.Random.Range(0.85f, 1.15f) * Time.timeScale;
+        audioSources[0].pitch = Random.Range(0.85f, 1.15f) * Time.timeScale;
         audioSources[0].clip = sound;
         audioSources[0].Play();
     }
 
     public void FootStep()
     {
-        audioSources[1].pitch = UnityEngine.Random.Range(0.85f, 1.15f) * Time.timeScale;
+        audioSources[1].pitch = Random.Range(0.85f, 1.15f) * Time.timeScale;
         audioSources[1].clip = footstepSounds[SoundManager.sound.soundIndex];
-        RaycastHit2D raycastHit2D = Physics2D.Raycast(transform.position, Vector2.down, 0.5f, layerMask);
-        if (raycastHit2D.collider != null && raycastHit2D.collider.GetComponent<FootstepSoundOverride>() != null)
+        RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.down, 0.5f, layerMask);
+        if (hit.collider != null && hit.collider.GetComponent<FootstepSoundOverride>() != null)
         {
-            audioSources[1].clip = footstepSounds[raycastHit2D.collider.GetComponent<FootstepSoundOverride>().id];
+            audioSources[1].clip = footstepSounds[hit.collider.GetComponent<FootstepSoundOverride>().id];
         }
         audioSources[1].Play();
     }
@@ -447,10 +441,10 @@ public class Player2D : MonoBehaviour
         }
 
         PlaySound(itemSounds[item.sound]);
-        GameObject gameObject = Instantiate(textPrefab, item.transform.position + new Vector3(0f, 3f), transform.rotation);
-        gameObject.GetComponent<SpeechBubble>().text.text = item.itemName;
-        gameObject.GetComponentInChildren<Animator>().SetTrigger("Fade Out");
-        Destroy(gameObject, 6f);
+        GameObject text = Instantiate(textPrefab, item.transform.position + new Vector3(0f, 3f), transform.rotation);
+        text.GetComponent<SpeechBubble>().text.text = item.itemName;
+        text.GetComponentInChildren<Animator>().SetTrigger("Fade Out");
+        Destroy(text, 6f);
         pickups.Remove(item);
         if (item.destroyOnPickup)
         {
@@ -481,53 +475,51 @@ public class Player2D : MonoBehaviour
         items[1].gameObject.SetActive(true);
         anim.SetBool("Aiming", true);
         Debug.DrawLine(arms.transform.position, new Vector3(Camera.main.transform.GetChild(0).GetComponent<Camera>().ScreenToWorldPoint(new Vector3(Input.mousePosition.x * mouseMultiplier, Input.mousePosition.y * mouseMultiplier, 1f)).x - transform.position.x, Camera.main.transform.GetChild(0).GetComponent<Camera>().ScreenToWorldPoint(new Vector3(Input.mousePosition.x * mouseMultiplier, Input.mousePosition.y * mouseMultiplier, 1f)).y - transform.position.y - aimOffsetY));
-        float num = (float)Screen.width / Camera.main.targetTexture.width;
-        float num2 = (float)Screen.height / Camera.main.targetTexture.height;
-        Vector2 vector = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x / num, Input.mousePosition.y / num2, 1f)) - arms.position;
-        float num3 = Mathf.Atan2(vector.y, vector.x);
-        float num4 = 57.29578f * num3;
-        arms.transform.rotation = Quaternion.Slerp(lastRot, Quaternion.Euler(0f, 0f, num4 + shotOffset * transform.localScale.x), 0.2f);
+        float scaleX = (float)Screen.width / Camera.main.targetTexture.width;
+        float scaleY = (float)Screen.height / Camera.main.targetTexture.height;
+        Vector2 direction = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x / scaleX, Input.mousePosition.y / scaleY, 1f)) - arms.position;
+        float angle = Mathf.Rad2Deg * Mathf.Atan2(direction.y, direction.x);
+        arms.transform.rotation = Quaternion.Slerp(lastRot, Quaternion.Euler(0f, 0f, angle + shotOffset * transform.localScale.x), 0.2f);
         lastRot = arms.transform.rotation;
         Vector3 localScale = arms.transform.localScale;
         localScale.x = transform.localScale.x;
         localScale.y = transform.localScale.x;
         arms.transform.localScale = localScale;
         Cursor.visible = false;
-        Debug.DrawRay(shot.position, Quaternion.Euler(0f, 0f, num4) * Vector2.right * 20f);
+        Debug.DrawRay(shot.position, Quaternion.Euler(0f, 0f, angle) * Vector2.right * 20f);
     }
 
     private void Fire()
     {
         GameManager.control.screenShake = 0.7f;
-        GameObject gameObject = Instantiate(gun.muzzleFlashPrefab, shot.position + new Vector3(0f, 0f, -1f), shot.rotation, shot);
-        gameObject.transform.localScale = new Vector3(UnityEngine.Random.Range(0.7f, 1.3f), UnityEngine.Random.Range(-1.3f, 1.3f), 1f);
+        GameObject muzzleFlash = Instantiate(gun.muzzleFlashPrefab, shot.position + new Vector3(0f, 0f, -1f), shot.rotation, shot);
+        muzzleFlash.transform.localScale = new Vector3(Random.Range(0.7f, 1.3f), Random.Range(-1.3f, 1.3f), 1f);
         for (int i = 0; i < gun.bulletAmount; i++)
         {
             anim.SetTrigger("Fire");
-            audioSources[2].pitch = UnityEngine.Random.Range(1f, 1.1f) * Time.timeScale;
+            audioSources[2].pitch = Random.Range(1f, 1.1f) * Time.timeScale;
             audioSources[2].clip = gun.shotSound;
             audioSources[2].Play();
-            Quaternion quaternion = arms.rotation;
-            quaternion *= Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(0f - gun.spread, gun.spread));
-            GameObject gameObject2 = Instantiate(gun.bulletPrefab, shot.position, quaternion);
-            gameObject2.GetComponent<Rigidbody2D>().AddRelativeForce(new Vector2(gun.bulletVelocity, 0f));
-            Collider2D[] array = Physics2D.OverlapCircleAll(transform.position + new Vector3(0f, 2f, 0f), 20f);
-            foreach (Collider2D collider2D in array)
+            Quaternion rotation = arms.rotation;
+            rotation *= Quaternion.Euler(0f, 0f, Random.Range(-gun.spread, gun.spread));
+            GameObject bullet = Instantiate(gun.bulletPrefab, shot.position, rotation);
+            bullet.GetComponent<Rigidbody2D>().AddRelativeForce(new Vector2(gun.bulletVelocity, 0f));
+            foreach (Collider2D col in Physics2D.OverlapCircleAll(transform.position + new Vector3(0f, 2f, 0f), 20f))
             {
-                if (collider2D.GetComponent<Enemy>() != null)
+                if (col.GetComponent<Enemy>() != null)
                 {
-                    collider2D.GetComponent<Enemy>().cooldown = 600;
+                    col.GetComponent<Enemy>().cooldown = 600;
                 }
             }
         }
         if (gun.bulletCasingPrefab != null)
         {
-            GameObject gameObject3 = Instantiate(gun.bulletCasingPrefab, GameManager.control.environmentLoader.transform, true);
-            gameObject3.transform.position = items[1].position;
-            gameObject3.transform.rotation = arms.transform.rotation;
-            gameObject3.GetComponent<Rigidbody2D>().AddRelativeForce(new Vector2(UnityEngine.Random.Range(-75, -125), (float)UnityEngine.Random.Range(50, 250) * arms.transform.localScale.y));
+            GameObject casing = Instantiate(gun.bulletCasingPrefab, GameManager.control.environmentLoader.transform, true);
+            casing.transform.position = items[1].position;
+            casing.transform.rotation = arms.transform.rotation;
+            casing.GetComponent<Rigidbody2D>().AddRelativeForce(new Vector2(Random.Range(-75, -125), Random.Range(50, 250) * arms.transform.localScale.y));
         }
-        shotOffset += UnityEngine.Random.Range(gun.spreadPerShot / 2f, gun.spreadPerShot);
+        shotOffset += Random.Range(gun.spreadPerShot / 2f, gun.spreadPerShot);
     }
 
     private IEnumerator Reload()
@@ -535,19 +527,19 @@ public class Player2D : MonoBehaviour
         Debug.Log("Reloading");
         if (gun.reloadPerBullet)
         {
-            int num = (GameManager.control.playerData.ammo[GameManager.control.playerData.gun] < gun.ammoPerClip) ? Mathf.Min(GameManager.control.playerData.ammo[GameManager.control.playerData.gun], gun.ammoPerClip - GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun]) : (gun.ammoPerClip - GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun]);
+            int count = (GameManager.control.playerData.ammo[GameManager.control.playerData.gun] < gun.ammoPerClip) ? Mathf.Min(GameManager.control.playerData.ammo[GameManager.control.playerData.gun], gun.ammoPerClip - GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun]) : (gun.ammoPerClip - GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun]);
             if (gun.clipPrefab != null)
             {
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < count; i++)
                 {
-                    GameObject gameObject = Instantiate(gun.clipPrefab, GameManager.control.environmentLoader.transform, true);
-                    gameObject.transform.position = items[1].position + new Vector3(-0.3f * transform.localScale.x, 0f);
-                    gameObject.transform.rotation = arms.transform.rotation * Quaternion.Euler(0f, 0f, 90f);
-                    gameObject.GetComponent<Rigidbody2D>().AddRelativeForce(new Vector2(UnityEngine.Random.Range(75, 125), UnityEngine.Random.Range(25, 75)));
+                    GameObject clip = Instantiate(gun.clipPrefab, GameManager.control.environmentLoader.transform, true);
+                    clip.transform.position = items[1].position + new Vector3(-0.3f * transform.localScale.x, 0f);
+                    clip.transform.rotation = arms.transform.rotation * Quaternion.Euler(0f, 0f, 90f);
+                    clip.GetComponent<Rigidbody2D>().AddRelativeForce(new Vector2(Random.Range(75, 125), Random.Range(25, 75)));
                 }
             }
             PlaySound(gun.startReloadSound);
-            for (int j = 0; j < num; j++)
+            for (int j = 0; j < count; j++)
             {
                 yield return new WaitForSeconds(gun.reloadTime);
                 PlaySound(gun.reloadSound);
@@ -560,10 +552,10 @@ public class Player2D : MonoBehaviour
         }
         if (gun.clipPrefab != null)
         {
-            GameObject gameObject2 = Instantiate(gun.clipPrefab, GameManager.control.environmentLoader.transform, true);
-            gameObject2.transform.position = items[1].position + new Vector3(-0.3f * transform.localScale.x, 0f);
-            gameObject2.transform.rotation = arms.transform.rotation * Quaternion.Euler(0f, 0f, 90f);
-            gameObject2.GetComponent<Rigidbody2D>().AddRelativeForce(new Vector2(UnityEngine.Random.Range(75, 125), UnityEngine.Random.Range(25, 75)));
+            GameObject clip = Instantiate(gun.clipPrefab, GameManager.control.environmentLoader.transform, true);
+            clip.transform.position = items[1].position + new Vector3(-0.3f * transform.localScale.x, 0f);
+            clip.transform.rotation = arms.transform.rotation * Quaternion.Euler(0f, 0f, 90f);
+            clip.GetComponent<Rigidbody2D>().AddRelativeForce(new Vector2(Random.Range(75, 125), Random.Range(25, 75)));
         }
         PlaySound(gun.reloadSound);
         int amount = GameManager.control.difficulty.discardBullets ? ((GameManager.control.playerData.ammo[GameManager.control.playerData.gun] < gun.ammoPerClip) ? GameManager.control.playerData.ammo[GameManager.control.playerData.gun] : gun.ammoPerClip) : ((GameManager.control.playerData.ammo[GameManager.control.playerData.gun] < gun.ammoPerClip) ? Mathf.Min(GameManager.control.playerData.ammo[GameManager.control.playerData.gun], gun.ammoPerClip - GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun]) : (gun.ammoPerClip - GameManager.control.playerData.ammoInClip[GameManager.control.playerData.gun]));
@@ -580,10 +572,9 @@ public class Player2D : MonoBehaviour
             anim.SetInteger("Gun", GameManager.control.playerData.gun);
             if (GameManager.control.playerData.gun >= 0) gun = GameManager.control.guns[GameManager.control.playerData.gun];
             equipped = id;
-            Transform[] array = items;
-            foreach (Transform transform in array)
+            foreach (Transform item in items)
             {
-                transform.gameObject.SetActive(false);
+                item.gameObject.SetActive(false);
             }
             GameManager.gui.UpdateItem(id);
             items[id].gameObject.SetActive(true);
@@ -593,162 +584,162 @@ public class Player2D : MonoBehaviour
     private void Hit()
     {
         anim.SetTrigger("Hit");
-        Quaternion quaternion = Quaternion.Euler(0f, 0f, 90f);
-        for (float num = 0f; num > -135f; num -= 5f)
+        Quaternion rotation = Quaternion.Euler(0f, 0f, 90f);
+        for (float angle = 0f; angle > -135f; angle -= 5f)
         {
-            RaycastHit2D raycastHit2D = Physics2D.Raycast(transform.position + new Vector3(0f, 1f), quaternion * Vector2.right, 2f, layerMask);
-            if (raycastHit2D.collider != null)
+            RaycastHit2D hit = Physics2D.Raycast(transform.position + new Vector3(0f, 1f), rotation * Vector2.right, 2f, layerMask);
+            if (hit.collider != null)
             {
                 PlaySound(hitSound);
-                if (raycastHit2D.collider.GetComponent<Rigidbody2D>() != null)
+                if (hit.collider.GetComponent<Rigidbody2D>() != null)
                 {
-                    raycastHit2D.collider.GetComponent<Rigidbody2D>().AddForceAtPosition(quaternion * Vector2.right * 100f, raycastHit2D.point);
+                    hit.collider.GetComponent<Rigidbody2D>().AddForceAtPosition(rotation * Vector2.right * 100f, hit.point);
                 }
-                Debug.DrawLine(transform.position + new Vector3(0f, 1f), raycastHit2D.point, Color.green, 1f);
-                if (raycastHit2D.collider.GetComponent<Enemy>() != null)
+                Debug.DrawLine(transform.position + new Vector3(0f, 1f), hit.point, Color.green, 1f);
+                if (hit.collider.GetComponent<Enemy>() != null)
                 {
-                    raycastHit2D.collider.GetComponent<Enemy>().Damage(1);
+                    hit.collider.GetComponent<Enemy>().Damage(1);
                 }
-                else if (raycastHit2D.collider.GetComponent<Boss>() != null)
+                else if (hit.collider.GetComponent<Boss>() != null)
                 {
-                    raycastHit2D.collider.GetComponent<Boss>().Damage(2);
+                    hit.collider.GetComponent<Boss>().Damage(2);
                 }
-                else if (raycastHit2D.collider.GetComponent<DeadBoss>() != null)
+                else if (hit.collider.GetComponent<DeadBoss>() != null)
                 {
-                    StartCoroutine(raycastHit2D.collider.GetComponent<DeadBoss>().Die(true));
+                    StartCoroutine(hit.collider.GetComponent<DeadBoss>().Die(true));
                 }
-                else if (raycastHit2D.collider.GetComponent<EnemyBullet>() != null)
+                else if (hit.collider.GetComponent<EnemyBullet>() != null)
                 {
-                    raycastHit2D.collider.GetComponent<EnemyBullet>().rb.velocity = (base.transform.rotation * Vector2.up * raycastHit2D.collider.GetComponent<EnemyBullet>().speed);
-                    raycastHit2D.collider.GetComponent<EnemyBullet>().Die();
+                    hit.collider.GetComponent<EnemyBullet>().rb.velocity = (transform.rotation * Vector2.up * hit.collider.GetComponent<EnemyBullet>().speed);
+                    hit.collider.GetComponent<EnemyBullet>().Die();
                 }
-                else if (raycastHit2D.collider.GetComponent<Destroyable>() != null)
+                else if (hit.collider.GetComponent<Destroyable>() != null)
                 {
-                    raycastHit2D.collider.GetComponent<Destroyable>().Damage(10);
+                    hit.collider.GetComponent<Destroyable>().Damage(10);
                 }
-                else if (raycastHit2D.collider.tag == "Head")
+                else if (hit.collider.tag == "Head")
                 {
-                    raycastHit2D.collider.transform.parent.GetComponent<Enemy>().Damage(3);
+                    hit.collider.transform.parent.GetComponent<Enemy>().Damage(3);
                 }
             }
             else
             {
-                Debug.DrawRay(transform.position + new Vector3(0f, 1f), quaternion * Vector2.right * 2f, Color.red, 1f);
+                Debug.DrawRay(transform.position + new Vector3(0f, 1f), rotation * Vector2.right * 2f, Color.red, 1f);
             }
-            quaternion = Quaternion.Euler(0f, 0f, 90f + num * (int)transform.localScale.x);
+            rotation = Quaternion.Euler(0f, 0f, 90f + angle * (int)transform.localScale.x);
         }
     }
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        if ((bool)collision.GetComponent<Item>() && !collision.GetComponent<Item>().disabled)
+        if (collision.GetComponent<Item>() && !collision.GetComponent<Item>().disabled)
         {
-            Item component = collision.GetComponent<Item>();
-            pickups.Add(component);
-            component.GetComponent<SpriteRenderer>().sprite = component.sprites[1];
+            Item item = collision.GetComponent<Item>();
+            pickups.Add(item);
+            item.GetComponent<SpriteRenderer>().sprite = item.sprites[1];
         }
-        else if ((bool)collision.GetComponent<SoundArea>())
+        else if (collision.GetComponent<SoundArea>())
         {
-            SoundArea component2 = collision.GetComponent<SoundArea>();
-            StartCoroutine(SoundManager.sound.UpdateSound(component2.clipIndex));
-            component2.snapshot.TransitionTo(0.1f);
+            SoundArea soundArea = collision.GetComponent<SoundArea>();
+            StartCoroutine(SoundManager.sound.UpdateSound(soundArea.clipIndex));
+            soundArea.snapshot.TransitionTo(0.1f);
         }
-        else if ((bool)collision.GetComponent<Door>())
+        else if (collision.GetComponent<Door>())
         {
-            Door component3 = collision.GetComponent<Door>();
-            component3.GetComponent<SpriteRenderer>().sprite = component3.sprites[1];
-            openableDoor = component3;
+            Door door = collision.GetComponent<Door>();
+            door.GetComponent<SpriteRenderer>().sprite = door.sprites[1];
+            openableDoor = door;
         }
-        else if ((bool)collision.GetComponent<Interactable>())
+        else if (collision.GetComponent<Interactable>())
         {
-            Interactable component4 = collision.GetComponent<Interactable>();
-            if (component4.enabled)
+            Interactable interactable = collision.GetComponent<Interactable>();
+            if (interactable.enabled)
             {
-                interactions.Add(component4);
-                component4.GetComponent<SpriteRenderer>().sprite = component4.sprites[1];
+                interactions.Add(interactable);
+                interactable.GetComponent<SpriteRenderer>().sprite = interactable.sprites[1];
             }
         }
-        else if ((bool)collision.GetComponent<Throwable>())
+        else if (collision.GetComponent<Throwable>())
         {
             throwable = collision.GetComponent<Throwable>();
             throwable.GetComponent<SpriteRenderer>().sprite = throwable.sprites[1];
         }
-        else if ((bool)collision.GetComponent<Note>())
+        else if (collision.GetComponent<Note>())
         {
-            Note component5 = collision.GetComponent<Note>();
-            notes.Add(component5);
-            component5.GetComponent<SpriteRenderer>().sprite = component5.sprites[1];
+            Note note = collision.GetComponent<Note>();
+            notes.Add(note);
+            note.GetComponent<SpriteRenderer>().sprite = note.sprites[1];
         }
     }
 
     private void OnTriggerExit2D(Collider2D collision)
     {
-        if ((bool)collision.GetComponent<Item>() && !collision.GetComponent<Item>().disabled)
+        if (collision.GetComponent<Item>() && !collision.GetComponent<Item>().disabled)
         {
-            Item component = collision.GetComponent<Item>();
-            pickups.Remove(component);
-            component.GetComponent<SpriteRenderer>().sprite = component.sprites[0];
+            Item item = collision.GetComponent<Item>();
+            pickups.Remove(item);
+            item.GetComponent<SpriteRenderer>().sprite = item.sprites[0];
         }
-        else if ((bool)collision.GetComponent<Door>())
+        else if (collision.GetComponent<Door>())
         {
-            Door component2 = collision.GetComponent<Door>();
-            component2.GetComponent<SpriteRenderer>().sprite = component2.sprites[0];
+            Door door = collision.GetComponent<Door>();
+            door.GetComponent<SpriteRenderer>().sprite = door.sprites[0];
             openableDoor = null;
         }
-        else if ((bool)collision.GetComponent<Interactable>())
+        else if (collision.GetComponent<Interactable>())
         {
-            Interactable component3 = collision.GetComponent<Interactable>();
-            interactions.Remove(component3);
-            component3.GetComponent<SpriteRenderer>().sprite = component3.sprites[0];
-            if ((bool)component3.GetComponent<DialogGenerator>())
+            Interactable interactable = collision.GetComponent<Interactable>();
+            interactions.Remove(interactable);
+            interactable.GetComponent<SpriteRenderer>().sprite = interactable.sprites[0];
+            if (interactable.GetComponent<DialogGenerator>())
             {
-                component3.GetComponent<DialogGenerator>().StopDialog();
+                interactable.GetComponent<DialogGenerator>().StopDialog();
                 GameManager.gui.CloseDialogAnswers();
                 GameManager.control.talkingToNpc = false;
             }
         }
-        else if ((bool)collision.GetComponent<Throwable>())
+        else if (collision.GetComponent<Throwable>())
         {
             throwable = collision.GetComponent<Throwable>();
             throwable.GetComponent<SpriteRenderer>().sprite = throwable.sprites[0];
             throwable = null;
         }
-        else if ((bool)collision.GetComponent<Note>())
+        else if (collision.GetComponent<Note>())
         {
-            Note component4 = collision.GetComponent<Note>();
-            notes.Remove(component4);
-            component4.GetComponent<SpriteRenderer>().sprite = component4.sprites[0];
+            Note note = collision.GetComponent<Note>();
+            notes.Remove(note);
+            note.GetComponent<SpriteRenderer>().sprite = note.sprites[0];
             GameManager.gui.CloseNote();
         }
     }
 
     private void OnCollisionEnter2D(Collision2D collision)
     {
-        if (collision.collider.GetComponent<Door>() != null && (double)collision.relativeVelocity.magnitude > 0.5)
+        if (collision.collider.GetComponent<Door>() != null && collision.relativeVelocity.magnitude > 0.5)
         {
-            Door component = collision.collider.GetComponent<Door>();
-            if (component.locked && GameManager.control.playerData.keys < 1 && !component.special || component.locked && GameManager.control.playerData.specialKeys < 1 && component.special)
+            Door door = collision.collider.GetComponent<Door>();
+            if (door.locked && GameManager.control.playerData.keys < 1 && !door.special || door.locked && GameManager.control.playerData.specialKeys < 1 && door.special)
             {
-                GameObject gameObject = Instantiate(textPrefab, component.transform.position + new Vector3(0f, 3f), component.transform.rotation);
-                gameObject.transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = "It's locked.";
-                gameObject.GetComponentInChildren<Animator>().SetTrigger("Fade Out");
-                Destroy(gameObject, 6f);
+                GameObject text = Instantiate(textPrefab, door.transform.position + new Vector3(0f, 3f), door.transform.rotation);
+                text.transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = "It's locked.";
+                text.GetComponentInChildren<Animator>().SetTrigger("Fade Out");
+                Destroy(text, 6f);
             }
-            else if (component.disabled)
+            else if (door.disabled)
             {
-                GameObject gameObject2 = Instantiate(textPrefab, component.transform.position + new Vector3(0f, 3f), component.transform.rotation);
-                gameObject2.transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = "It's blocked from the other side.";
-                gameObject2.GetComponentInChildren<Animator>().SetTrigger("Fade Out");
-                Destroy(gameObject2, 6f);
+                GameObject text = Instantiate(textPrefab, door.transform.position + new Vector3(0f, 3f), door.transform.rotation);
+                text.transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = "It's blocked from the other side.";
+                text.GetComponentInChildren<Animator>().SetTrigger("Fade Out");
+                Destroy(text, 6f);
             }
-            else if (component.requireDeadBoss && GameManager.control.bosses.Count > 0)
+            else if (door.requireDeadBoss && GameManager.control.bosses.Count > 0)
             {
-                GameObject gameObject3 = Instantiate(textPrefab, component.transform.position + new Vector3(0f, 3f), component.transform.rotation);
-                gameObject3.transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = "Kill the boss first.";
-                gameObject3.GetComponentInChildren<Animator>().SetTrigger("Fade Out");
-                Destroy(gameObject3, 6f);
+                GameObject text = Instantiate(textPrefab, door.transform.position + new Vector3(0f, 3f), door.transform.rotation);
+                text.transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = "Kill the boss first.";
+                text.GetComponentInChildren<Animator>().SetTrigger("Fade Out");
+                Destroy(text, 6f);
             }
-            component.Open(false);
+            door.Open(false);
         }
         if (collision.relativeVelocity.y > 20f)
         {

@@ -196,7 +196,7 @@ namespace UnityEngine
         public const float Infinity = float.PositiveInfinity;
         public const float Epsilon = float.Epsilon;
         public const float Deg2Rad = PI / 180f;
-        public const float Rad2Deg = 180f / PI;
+        public const float Rad2Deg = 57.29578f;
         public static float Abs(float f) => Math.Abs(f);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
