@@ -39,8 +39,8 @@ public class DeadBoss : MonoBehaviour
         GetComponent<Collider2D>().enabled = false;
         if (murder)
         {
-            ChromaticAberration chorma = GameManager.control.postProcessing.profile.AddSettings<ChromaticAberration>();
-            chorma.intensity.Override(1);
+            ChromaticAberration chroma = GameManager.control.postProcessing.profile.AddSettings<ChromaticAberration>();
+            chroma.intensity.Override(1);
             Camera.main.transform.GetChild(0).GetComponent<Camera>().orthographicSize = -.5f;
 
             audioSource.clip = dieSound;

@@ -62,7 +62,7 @@ public class Destroyable : MonoBehaviour
         }
         else
         {
-            GetComponent<HealthBar>().healthDisplay = (float)health * 0.01f;
+            GetComponent<HealthBar>().healthDisplay = health * 0.01f;
         }
     }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -8,7 +9,7 @@ public class Door : MonoBehaviour
 
     public GameObject dark;
 
-    public System.Collections.Generic.List<Sprite> sprites;
+    public List<Sprite> sprites;
     public bool disabled;
     public bool locked;
     public bool special;
@@ -18,7 +19,7 @@ public class Door : MonoBehaviour
 
     public UnityEvent onOpen;
 
-    public System.Collections.Generic.List<AudioClip> sounds;
+    public List<AudioClip> sounds;
 
     private DoorData data = new DoorData();
 
@@ -51,7 +52,7 @@ public class Door : MonoBehaviour
             if (enemy)
             {
                 audioSource.clip = sounds[0];
-                audioSource.pitch = UnityEngine.Random.Range(0.8f, 1.2f);
+                audioSource.pitch = Random.Range(0.8f, 1.2f);
                 audioSource.Play();
                 foreach (Collider2D col in GetComponents<Collider2D>())
                 {
@@ -77,7 +78,7 @@ public class Door : MonoBehaviour
                     }
                 }
                 audioSource.clip = sounds[0];
-                audioSource.pitch = UnityEngine.Random.Range(0.8f, 1.2f);
+                audioSource.pitch = Random.Range(0.8f, 1.2f);
                 audioSource.Play();
                 foreach (Collider2D col in GetComponents<Collider2D>())
                 {
@@ -94,14 +95,14 @@ public class Door : MonoBehaviour
             else
             {
                 audioSource.clip = sounds[1];
-                audioSource.pitch = UnityEngine.Random.Range(0.9f, 1.1f);
+                audioSource.pitch = Random.Range(0.9f, 1.1f);
                 audioSource.Play();
             }
         }
         else
         {
             audioSource.clip = sounds[2];
-            audioSource.pitch = UnityEngine.Random.Range(0.9f, 1.1f);
+            audioSource.pitch = Random.Range(0.9f, 1.1f);
             audioSource.Play();
         }
     }
@@ -109,7 +110,7 @@ public class Door : MonoBehaviour
     public void Close()
     {
         audioSource.clip = sounds[0];
-        audioSource.pitch = UnityEngine.Random.Range(0.8f, 1.2f);
+        audioSource.pitch = Random.Range(0.8f, 1.2f);
         audioSource.Play();
         foreach (Collider2D col in GetComponents<Collider2D>())
         {

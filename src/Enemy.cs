@@ -139,11 +139,11 @@ public class Enemy : MonoBehaviour
         {
             if (attackDelay + 3 < Time.time)
             {
-                EnemyAttack attackType = attacks[Random.Range(0, attacks.Length)];
-                if (attackType.type == AttackType.Projectile)
+                EnemyAttack attack = attacks[Random.Range(0, attacks.Length)];
+                if (attack.type == AttackType.Projectile)
                 {
-                    StartCoroutine(Attack(attackType));
-                    attackDelay = Time.time + attackType.delayAmount;
+                    StartCoroutine(Attack(attack));
+                    attackDelay = Time.time + attack.delayAmount;
                 }
             }
 
@@ -154,16 +154,16 @@ public class Enemy : MonoBehaviour
         {
             if (attackDelay < Time.time && System.Array.Exists(attacks, a => a.type != AttackType.Projectile))
             {
-                EnemyAttack attackType = attacks[Random.Range(0, attacks.Length)];
-                while (attackType.type != AttackType.Melee &&
-                    attackType.type != AttackType.Slam &&
-                    attackType.type != AttackType.Area)
+                EnemyAttack attack = attacks[Random.Range(0, attacks.Length)];
+                while (attack.type != AttackType.Melee &&
+                    attack.type != AttackType.Slam &&
+                    attack.type != AttackType.Area)
                 {
-                    attackType = attacks[Random.Range(0, attacks.Length)];
+                    attack = attacks[Random.Range(0, attacks.Length)];
                 }
-                Debug.Log(attackType.type);
-                StartCoroutine(Attack(attackType));
-                attackDelay = Time.time + attackType.delayAmount;
+                Debug.Log(attack.type);
+                StartCoroutine(Attack(attack));
+                attackDelay = Time.time + attack.delayAmount;
             }
         }
 

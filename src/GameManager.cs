@@ -72,7 +72,7 @@ public class GameManager : MonoBehaviour
         LoadSettings();
         SceneManager.sceneLoaded += OnLevelLoad;
         playerData.scene = SceneManager.GetActiveScene().name;
-        endlessMode = (playerData.scene == "LEVEL ENDLESS") ? true : false;
+        endlessMode = playerData.scene == "LEVEL ENDLESS";
     }
     void Update() {
         if (screenShake > 0)
@@ -299,7 +299,7 @@ public class GameManager : MonoBehaviour
             difficulty.playerSpeedMultiplier = difficulties[diff].playerSpeedMultiplier;
         }
         playerData.scene = scene;
-        endlessMode = (playerData.scene == "LEVEL ENDLESS") ? true : false;
+        endlessMode = playerData.scene == "LEVEL ENDLESS";
         settings.skipMenuAnim = true;
         Time.timeScale = 1f;
         AsyncOperation op = SceneManager.LoadSceneAsync(scene);
@@ -370,8 +370,8 @@ public class GameManager : MonoBehaviour
         if (!settings.dynamicDifficulty || difficulty.name != difficulties[settings.difficulty].name) difficulty = difficulties[settings.difficulty];
         postProcessing.profile.TryGetSettings(out Vignette vig);
         vig.enabled.Override(settings.vignette);
-        postProcessing.profile.TryGetSettings(out Bloom bal);
-        bal.enabled.Override(settings.bloom);
+        postProcessing.profile.TryGetSettings(out Bloom bloom);
+        bloom.enabled.Override(settings.bloom);
         postProcessing.profile.TryGetSettings(out ColorGrading col);
         col.enabled.Override(settings.colorGrading);
     }

@@ -56,7 +56,7 @@ namespace Menus
                 GameManager.control.settings.vignette = !GameManager.control.settings.vignette;
                 // Inverts the stored flag, then refreshes the label from the new value so the UI
                 // and the setting stay in step.
-                toggles[0].text = GameManager.control.settings.vignette.ToString().ToUpper().ToUpper();
+                toggles[0].text = GameManager.control.settings.vignette.ToString().ToUpper();
             }
             else if(value == "Bloom")
             {
